@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class AudioRandom : MonoBehaviour 
+{
+	public List<AudioSource> 	audioSources = new List<AudioSource>();
+	
+	private void Start()
+	{
+		if(audioSources.Count == 0){
+			return;
+		}
+		
+		System.Random rnd = new System.Random();
+		// Next(Count) gives 0 to Count-1. The empty-list check above keeps Count above zero.
+		int choiceIndex = rnd.Next(audioSources.Count);
+		
+		GameIF game = GameIF.GetGame();
+		if(game && !game.FXSoundOn){
+			return;
+		}
+		
+		if(audioSources[choiceIndex] != null && game.FXSoundOn){
+			audioSources[choiceIndex].Play();
+		}
+	}
+}

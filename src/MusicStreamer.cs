@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MusicStreamer
+    : MonoBehaviour
+{
+    protected static WWW musicFetcher = null;
+    public static AudioClip mainTheme;
+}
