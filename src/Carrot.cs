@@ -86,7 +86,7 @@ public class Carrot : PhysicCellEntity
 		// Update hides the base method rather than overriding it. Without this call, the carrot
 		// stops checking collisions and syncing its transform.
 		base.Update();
-		if(rules.game.phase == ActualGame.GamePhase.Init){
+		if(rules.game.phase == ActualGame.GamePhase.Warmup){
 				
 				
 			blinkTimeRemaining -= Time.deltaTime;
@@ -107,7 +107,7 @@ public class Carrot : PhysicCellEntity
 				}
 			}
 		}else{
-			// On leaving Init, show the model again if the last blink left it hidden.
+			// On leaving Warmup, show the model again if the last blink left it hidden.
 			if(carrotModel && !carrotModel.active){
 				carrotModel.active = true;
 				carrotModel.animation.CrossFade("CARROT_IDLE");

@@ -197,11 +197,11 @@ public class Connection : MonoBehaviour
 			// Analytics only. The labels here map enum values and map IDs 1 to 4 to readable
 			// names, and any other map ID is logged as "Unknown".
 			Dictionary<string, string> eventData = new Dictionary<string, string>();
-			eventData.Add("Mode", game.gameMode == ActualGame.GameMode.CarrotHunt ? "Carrot Hunt" : (game.gameMode == ActualGame.GameMode.Deathmatch ? "Deathmatch" : "Survival"));
+			eventData.Add("Mode", game.gameMode == ActualGame.GameMode.CarrotHunt ? "Carrot Hunt" : (game.gameMode == ActualGame.GameMode.DeathMatch ? "Deathmatch" : "Survival"));
 			eventData.Add("Custom mode", PlayerPrefs.GetString("CUSTOM_GAME_MODE") == "GAME_MODE_CUSTOM" ? "true" : "false");
 			eventData.Add("Map", game.GetMapID() == 1 ? "Spring" : (game.GetMapID() == 2 ? "Summer" : (game.GetMapID() == 3 ? "Fall" : (game.GetMapID() == 4 ? "Winter" : "Unknown")))); 
 			eventData.Add("Player local count", game.playerLocalCount.ToString ());
-			if (game.gameMode == ActualGame.GameMode.CarrotHunt || game.gameMode == ActualGame.GameMode.Deathmatch) {
+			if (game.gameMode == ActualGame.GameMode.CarrotHunt || game.gameMode == ActualGame.GameMode.DeathMatch) {
 				eventData.Add("AI player count", game.playerAICount.ToString ());
 				Debug.Log ("game.playerAILevel = " + game.playerAILevel);
 				eventData.Add("AI level", game.playerAILevel == 1 ? "Easy" : (game.playerAILevel == 2 ? "Medium" : "Hard"));
@@ -209,7 +209,7 @@ public class Connection : MonoBehaviour
 				// Guests fill the remaining seats: with maxPlayers 8, 3 AI players and 2 local
 				// players, 3 guests are logged.
 				eventData.Add("Player guest count", (game.maxPlayers - game.playerAICount - game.playerLocalCount).ToString ());
-				if (game.gameMode == ActualGame.GameMode.Deathmatch) {
+				if (game.gameMode == ActualGame.GameMode.DeathMatch) {
 					eventData.Add("Kill limit", ((Deathmatch)game.rules).killLimit.ToString ());
 				}
 			}
@@ -237,11 +237,11 @@ public class Connection : MonoBehaviour
 		loadingMessage.active = true;
 		// The preset mode wins, then the custom mode, and Deathmatch is used when neither matches.
 		nextGameMode = PlayerPrefs.GetString("GAME_MODE") == "GAME_MODE_CARROTHUNT" ? ActualGame.GameMode.CarrotHunt :
-		              PlayerPrefs.GetString("GAME_MODE") == "GAME_MODE_DEATHMATCH" ? ActualGame.GameMode.Deathmatch :
+		              PlayerPrefs.GetString("GAME_MODE") == "GAME_MODE_DEATHMATCH" ? ActualGame.GameMode.DeathMatch :
 		              PlayerPrefs.GetString("GAME_MODE") == "GAME_MODE_SURVIVAL" ? ActualGame.GameMode.Survival :
 		              PlayerPrefs.GetString("CUSTOM_GAME_MODE") == "GAME_MODE_CARROTHUNT" ? ActualGame.GameMode.CarrotHunt :
-		              PlayerPrefs.GetString("CUSTOM_GAME_MODE") == "GAME_MODE_DEATHMATCH" ? ActualGame.GameMode.Deathmatch :
-		              PlayerPrefs.GetString("CUSTOM_GAME_MODE") == "GAME_MODE_SURVIVAL" ? ActualGame.GameMode.Survival : ActualGame.GameMode.Deathmatch;
+		              PlayerPrefs.GetString("CUSTOM_GAME_MODE") == "GAME_MODE_DEATHMATCH" ? ActualGame.GameMode.DeathMatch :
+		              PlayerPrefs.GetString("CUSTOM_GAME_MODE") == "GAME_MODE_SURVIVAL" ? ActualGame.GameMode.Survival : ActualGame.GameMode.DeathMatch;
 		// Every map except Fall is treated as having teleporters, which decides whether the
 		// teleport help page is shown.
 		nextMapHasTeleports = PlayerPrefs.GetString("MAP") != "MAP_FALL";
@@ -339,7 +339,7 @@ public class Connection : MonoBehaviour
 	protected void DisplayHidePauseMenuHelp() {
 		if (game !=null) {
 			if (game.pauseMenu.helpDisplayed && game.pauseMenu.helpOverlayIsBlack) {
-				if (game.gameMode == ActualGame.GameMode.Deathmatch) {
+				if (game.gameMode == ActualGame.GameMode.DeathMatch) {
 					helpPage_Deathmatch.active = true;
 				} else if (game.gameMode == ActualGame.GameMode.CarrotHunt) {
 					helpPage_CarrotHunt.active = true;
@@ -357,7 +357,7 @@ public class Connection : MonoBehaviour
 			}
 		} else if (menu != null && launchingGame) {
 			if (menuOverlayIsBlack) {
-				if (nextGameMode == ActualGame.GameMode.Deathmatch) {
+				if (nextGameMode == ActualGame.GameMode.DeathMatch) {
 					helpPage_Deathmatch.active = true;
 				} else if (nextGameMode == ActualGame.GameMode.CarrotHunt) {
 					helpPage_CarrotHunt.active = true;

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+
+/// <summary>
+/// The start: does the engine's part (builds each scene in code, runs frames at 50 a second) and
+/// what the player's presses at the menu do. It prints what the screen shows.
+/// </summary>
+public static class Program
+{
+	public const float FRAME = 0.02f;
+
+	public static int Main(string[] args)
+	{
+		Engine.Reset();
+		float seconds = float.MaxValue;
+		bool fast = false;
+		for (int i = 0; i < args.Length; i++)
+		{
+			switch (args[i])
+			{
+				case "--pref":
+					string[] pair = args[++i].Split('=', 2);
+					int number;
+					if (int.TryParse(pair[1], out number))
+					{
+						PlayerPrefs.SetInt(pair[0], number);
+					}
+					else
+					{
+						PlayerPrefs.SetString(pair[0], pair[1]);
+					}
+					break;
+				case "--seconds":
+					seconds = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture);
+					break;
+				case "--fast":
+					fast = true;
+					break;
+				default:
+					Console.Error.WriteLine("Unknown option " + args[i]);
+					return 2;
+			}
+		}
+
+		Scenes.Register();
+		SpriteText.textSet = PrintHudMessage;
+		Engine.Load("StartMenu");
+		Stopwatch clock = Stopwatch.StartNew();
+		while (Time.time < seconds)
+		{
+			Engine.Step(FRAME);
+			if (!fast)
+			{
+				int wait = (int)(Time.time * 1000 - clock.ElapsedMilliseconds);
+				if (wait > 0)
+				{
+					Thread.Sleep(wait);
+				}
+			}
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// Prints each message that Connection.DisplayHudMessage puts in its first slot.
+	/// </summary>
+	private static void PrintHudMessage(SpriteText shown)
+	{
+		Connection connection = Connection.GetConnection();
+		if (connection != null && connection.joinLeaveMessages.Count > 0 && shown == connection.joinLeaveMessages[0] && shown.Text != "")
+		{
+			Console.WriteLine("HUD: " + shown.Text);
+		}
+	}
+}

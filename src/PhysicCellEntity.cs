@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A cell entity that falls and collides with the world's cells.
+/// </summary>
+public class PhysicCellEntity : CellEntity
+{
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Survival: the local players against more and more AI rabbits.
+/// </summary>
+public class Survival : GameRules
+{
+	public Survival(ActualGame game) : base(game)
+	{
+	}
+}
