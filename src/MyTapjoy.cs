@@ -47,10 +47,13 @@ public class MyTapjoy : MonoBehaviour
         }
 
         initialized = true;
+        TapjoyPlugin.tapPointsReceived += tapPointsReceived;
+        TapjoyPlugin.virtualGoodPurchased += virtualGoodPurchased;
     }
 
     protected static void ShowBanner(bool display)
     {
+        TapjoyPlugin.ShowBanner(display);
     }
 
     // Use this for initialization
@@ -67,6 +70,7 @@ public class MyTapjoy : MonoBehaviour
         {
             return;
         }
+        TapjoyPlugin.GetTapPoints();
     }
 
     public static void DoUpgrade()
@@ -147,6 +151,10 @@ public class MyTapjoy : MonoBehaviour
             Application.platform == RuntimePlatform.WindowsEditor)
         {
             DoUpgrade();
+        }
+        else
+        {
+            TapjoyPlugin.ShowOffers();
         }
     }
 
