@@ -39,6 +39,10 @@ public static class Program
 				case "--fast":
 					fast = true;
 					break;
+				case "--version-check":
+				case "--upgrade-screen":
+					UpgradeWatch.option = args[i];
+					break;
 				default:
 					Console.Error.WriteLine("Unknown option " + args[i]);
 					return 2;
@@ -47,7 +51,7 @@ public static class Program
 
 		Scenes.Register();
 		SpriteText.textSet = PrintHudMessage;
-		Engine.Load("StartMenu");
+		UpgradeWatch.LoadFirstLevel();
 		Stopwatch clock = Stopwatch.StartNew();
 		while (Time.time < seconds)
 		{

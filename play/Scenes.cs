@@ -9,6 +9,8 @@ public static partial class Scenes
 {
 	public static void Register()
 	{
+		Engine.levels["VersionCheck"] = VersionCheck;
+		Engine.levels["Upgrade"] = Upgrade;
 		Engine.levels["StartMenu"] = StartMenu;
 	}
 
