@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Reflection.Emit;
 
 namespace UnityEngine
 {
@@ -304,7 +305,15 @@ namespace UnityEngine
 									f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 								}
 							}
-							t.TypeInitializer?.Invoke(null, null);
+							if (t.TypeInitializer != null)
+							{
+								// Reflection will not run a type initializer twice; a call from new code does.
+								DynamicMethod rerun = new DynamicMethod("Rerun", null, Type.EmptyTypes, t.Module, true);
+								ILGenerator il = rerun.GetILGenerator();
+								il.Emit(OpCodes.Call, t.TypeInitializer);
+								il.Emit(OpCodes.Ret);
+								rerun.Invoke(null, null);
+							}
 						}
 					}
 				}
