@@ -9,9 +9,10 @@ public class Deathmatch : GameRules
 
 	public Deathmatch(ActualGame game) : base(game)
 	{
+		game.gameMode = ActualGame.GameMode.DeathMatch;
 	}
 
-	public Deathmatch(ActualGame game, int killLimit) : base(game)
+	public Deathmatch(ActualGame game, int killLimit) : this(game)
 	{
 		this.killLimit = killLimit;
 	}

@@ -7,5 +7,6 @@ public class Survival : GameRules
 {
 	public Survival(ActualGame game) : base(game)
 	{
+		game.gameMode = ActualGame.GameMode.Survival;
 	}
 }
