@@ -33,9 +33,12 @@ public class GameIF : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Creates the world from the prefab, with its decorative beautifulWorld.
+	/// Creates the world, named "CellWorld", from the prefab, with its decorative beautifulWorld.
 	/// </summary>
 	public virtual void SetupWorld(CellWorld worldPrefab)
 	{
+		world = (CellWorld)Instantiate(worldPrefab);
+		world.name = "CellWorld";
+		world.game = this;
 	}
 }

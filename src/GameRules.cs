@@ -1,11 +1,23 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// The rules of a game mode: its options, its players and what each phase does.
+/// The rules of a game mode: its options, its players and what each phase does. What the modes
+/// share is here: the phase cycle Waiting (short) -> Warmup (countdown) -> Playing (time limit) ->
+/// LastPlayerAction -> ScoreBoard -> (PlayAgain) -> Warmup, the end-of-game totals and the winner
+/// by GetScore. The constructor of each mode sets game.gameMode.
 /// </summary>
 public abstract class GameRules
 {
+	public const float WAITING_TIME = 1;
+	public const float WARMUP_TIME = 3;
+	public const float LAST_ACTION_TIME = 2;
+
 	public ActualGame game;
+	public int timeLimit; // Seconds of play
+
+	private float waitingEnd;
+	private float playEnd; // Moved on by each paused frame
 
 	public GameRules(ActualGame game)
 	{
@@ -13,30 +25,188 @@ public abstract class GameRules
 	}
 
 	public virtual void LoadGame() { }
-	public virtual void StartGame() { }
-	public virtual void SetupAIPlayers() { }
-	public virtual void QuitGame() { }
-	public virtual void PauseGame(float dt) { }
 
-	public virtual void OnWaitingStart() { }
+	/// <summary>
+	/// Reads the time limit (minutes), bot count and bot level: a custom game from its keys, a
+	/// preset game (or a missing key) from Parameters' defaults.
+	/// </summary>
+	protected void LoadOptions(string timeLimitKey, string botCountKey, string botLevelKey, int defaultBotCount)
+	{
+		bool custom = PlayerPrefs.GetString(GOpt.GAME_MODE) == GOpt.GAME_MODE_CUSTOM;
+		timeLimit = 60 * (custom ? PlayerPrefs.GetInt(timeLimitKey, Parameters.DEFAULT_GAME_DURATION) : Parameters.DEFAULT_GAME_DURATION);
+		game.playerAICount = custom ? PlayerPrefs.GetInt(botCountKey, defaultBotCount) : defaultBotCount;
+		game.playerAILevel = custom ? PlayerPrefs.GetInt(botLevelKey, Parameters.DEFAULT_BOT_LEVEL) : Parameters.DEFAULT_BOT_LEVEL;
+	}
+
+	/// <summary>
+	/// A new game, for the first one, PlayAgain and Restart: fresh rabbits and stats, then Warmup.
+	/// </summary>
+	public virtual void StartGame()
+	{
+		game.winner = null;
+		game.RemoveAllRabbits();
+		game.SpawnAllPlayersRabbits();
+		game.StartPhase(ActualGame.GamePhase.Warmup, WARMUP_TIME, false);
+	}
+
+	/// <summary>
+	/// Adds playerAICount AI players after the humans, each with a new ID and a free color.
+	/// </summary>
+	public virtual void SetupAIPlayers()
+	{
+		for (int i = 0; i < game.playerAICount; i++)
+		{
+			PlayerAI ai = Object.Instantiate(game.playerAIPrefab, Vector3.zero, Quaternion.identity) as PlayerAI;
+			ai.playerID = game.GetNewPlayerID();
+			ai.playerAILevel = game.playerAILevel;
+			ai.Initialize(false, game, game.playerInputNone, game.rabbitPrefab, game.GetNewPlayerColor(-1), 0, "Bot " + ai.playerID);
+			game.playerList.Add(ai);
+		}
+	}
+
+	/// <summary>
+	/// The player leaves on purpose, so no "connection lost" is shown.
+	/// </summary>
+	public virtual void QuitGame()
+	{
+		Connection.GetConnection().gameCleanlyLeft = true;
+	}
+
+	/// <summary>
+	/// Called for each paused frame: the play time does not run.
+	/// </summary>
+	public virtual void PauseGame(float dt)
+	{
+		playEnd += dt;
+	}
+
+	public virtual void OnWaitingStart()
+	{
+		waitingEnd = Time.time + WAITING_TIME;
+	}
+
 	public virtual void OnWaitingUpdate() { }
-	public virtual void OnWaitingOver() { }
-	public virtual bool IsWaitingOver() { return false; }
+
+	public virtual void OnWaitingOver()
+	{
+		StartGame();
+	}
+
+	/// <summary>
+	/// Waiting is a paused phase, whose phase clock does not run, so it keeps its own end.
+	/// </summary>
+	public virtual bool IsWaitingOver()
+	{
+		return Time.time > waitingEnd;
+	}
+
 	public virtual void OnWarmupStart() { }
 	public virtual void OnWarmupUpdate() { }
-	public virtual void OnWarmupOver() { }
-	public virtual bool IsWarmupOver() { return false; }
-	public virtual void OnPlayStart() { }
+
+	public virtual void OnWarmupOver()
+	{
+		playEnd = Time.time + timeLimit;
+		game.StartPhase(ActualGame.GamePhase.Playing, 0, true);
+	}
+
+	public virtual bool IsWarmupOver()
+	{
+		return game.IsPhaseOver();
+	}
+
+	public virtual void OnPlayStart()
+	{
+		Play(game.audioStartGame);
+	}
+
 	public virtual void OnPlayUpdate() { }
-	public virtual void OnPlayOver() { }
-	public virtual bool IsPlayOver() { return false; }
+
+	public virtual void OnPlayOver()
+	{
+		game.StartPhase(ActualGame.GamePhase.LastPlayerAction, LAST_ACTION_TIME, false);
+	}
+
+	public virtual bool IsPlayOver()
+	{
+		return GetTimeLeft() <= 0;
+	}
+
 	public virtual void OnLastActionStart() { }
 	public virtual void OnLastActionUpdate() { }
-	public virtual void OnLastActionOver() { }
-	public virtual bool IsLastActionOver() { return false; }
-	public virtual void OnScoreBoardOver() { }
 
-	public virtual Player GetWinner() { return null; }
-	public virtual void SetTimeParameters(int timeLimit, float remainingTime) { }
-	public virtual int GetTimeLimitInMinutes() { return 0; }
+	/// <summary>
+	/// The game is over: totals, the winner's win, the win or lose sound, then the scoreboard.
+	/// </summary>
+	public virtual void OnLastActionOver()
+	{
+		foreach (Player p in game.playerList)
+		{
+			p.totalNumberOfKills += p.kills;
+			p.totalNumberOfDeaths += p.deaths;
+			p.totalCarrotsTaken += p.carrotsTaken;
+		}
+		Player winner = game.GetWinner();
+		if (winner)
+		{
+			winner.totalGamesWon++;
+		}
+		Play(winner && winner.local ? game.audioWinGame : game.audioLoseGame);
+		game.StartPhase(ActualGame.GamePhase.ScoreBoard, 0, true);
+	}
+
+	public virtual bool IsLastActionOver()
+	{
+		return game.IsPhaseOver();
+	}
+
+	public virtual void OnScoreBoardOver()
+	{
+		StartGame();
+	}
+
+	/// <summary>
+	/// The player with the highest score, or null when several share it.
+	/// </summary>
+	public virtual Player GetWinner()
+	{
+		Player[] ranking = game.playerList.OrderByDescending(GetScore).ToArray();
+		return ranking.Length > 0 && (ranking.Length == 1 || GetScore(ranking[0]) > GetScore(ranking[1])) ? ranking[0] : null;
+	}
+
+	/// <summary>
+	/// What the mode ranks players by (ScoreBoard, GetWinner).
+	/// </summary>
+	public virtual int GetScore(Player player)
+	{
+		return 0;
+	}
+
+	/// <summary>
+	/// Called on the server when killer's rabbit has stomped victim's, after kills and deaths count.
+	/// </summary>
+	public virtual void OnKill(Player killer, Player victim) { }
+
+	public float GetTimeLeft()
+	{
+		return playEnd - Time.time;
+	}
+
+	public virtual void SetTimeParameters(int timeLimit, float remainingTime)
+	{
+		this.timeLimit = timeLimit;
+		playEnd = Time.time + remainingTime;
+	}
+
+	public virtual int GetTimeLimitInMinutes()
+	{
+		return timeLimit / 60;
+	}
+
+	private void Play(AudioSource sound)
+	{
+		if (game.FXSoundOn)
+		{
+			sound.Play();
+		}
+	}
 }
