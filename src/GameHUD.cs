@@ -2,14 +2,36 @@ using UnityEngine;
 
 /// <summary>
 /// What the level shows over the game: time left, players' indicators, scores and touch controls.
+/// The time shows the Warmup countdown, then the play time left: orange from
+/// Parameters.TIME_DISPLAY_TRESHOLD seconds, red from TIME_DISPLAY_TRESHOLD_RED.
 /// </summary>
 public class GameHUD : MonoBehaviour
 {
 	public PlayerIndicator indicator;
 	public DeathmatchScore deathmatchScore;
+	public SpriteText timeText;
 
-	public void Initialize() { }
+	private ActualGame game;
+
+	public void Initialize()
+	{
+		game = (ActualGame)GameIF.GetGame();
+	}
+
 	public void InitializeArrows1P(InputAbstraction input, Color color) { }
 	public void InitializeJoystick1P(InputAbstraction input, Color color) { }
 	public void InitializeArrows2P(InputAbstraction inputLeft, InputAbstraction inputRight, Color colorLeft, Color colorRight) { }
+
+	private void Update()
+	{
+		int left = (int)Mathf.Ceil(Mathf.Max(0, game.rules.GetTimeLeft()));
+		string text = game.phase == ActualGame.GamePhase.Warmup ? game.PhaseSecondsLeft().ToString()
+			: game.phase == ActualGame.GamePhase.Playing ? left / 60 + ":" + (left % 60).ToString("00") : "";
+		if (text != timeText.Text)
+		{
+			timeText.Text = text;
+			timeText.SetColor(game.phase != ActualGame.GamePhase.Playing || left > Parameters.TIME_DISPLAY_TRESHOLD ? Color.white
+				: left > Parameters.TIME_DISPLAY_TRESHOLD_RED ? new Color(1, 0.5f, 0) : Color.red);
+		}
+	}
 }

@@ -11,4 +11,13 @@ public class InputToggleMusic : MonoBehaviour
 	{
 		return isOn;
 	}
+
+	/// <summary>
+	/// A press: the button flips and the game follows it.
+	/// </summary>
+	public void Toggle()
+	{
+		isOn = !isOn;
+		((ActualGame)GameIF.GetGame()).ToggleMusic();
+	}
 }
