@@ -6,7 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// The start: does the engine's part (builds each scene in code, runs frames at 50 a second) and
-/// what the player's presses at the menu do. It prints what the screen shows.
+/// what the player's presses at the menu do: it presses play, unless --menu. It prints what the
+/// screen shows and stops after the scoreboard.
 /// </summary>
 public static class Program
 {
@@ -17,6 +18,7 @@ public static class Program
 		Engine.Reset();
 		float seconds = float.MaxValue;
 		bool fast = false;
+		bool menu = false;
 		for (int i = 0; i < args.Length; i++)
 		{
 			switch (args[i])
@@ -39,6 +41,9 @@ public static class Program
 				case "--fast":
 					fast = true;
 					break;
+				case "--menu":
+					menu = true;
+					break;
 				default:
 					Console.Error.WriteLine("Unknown option " + args[i]);
 					return 2;
@@ -48,8 +53,13 @@ public static class Program
 		Scenes.Register();
 		SpriteText.textSet = PrintHudMessage;
 		Engine.Load("StartMenu");
+		if (!menu)
+		{
+			Connection.GetConnection().CreateGameAsServer(); // The menu's play button
+		}
+		Report report = new Report();
 		Stopwatch clock = Stopwatch.StartNew();
-		while (Time.time < seconds)
+		while (Time.time < seconds && !report.Print())
 		{
 			Engine.Step(FRAME);
 			if (!fast)

@@ -10,6 +10,7 @@ public static partial class Scenes
 	public static void Register()
 	{
 		Engine.levels["StartMenu"] = StartMenu;
+		Engine.levels["Level01"] = Level01;
 	}
 
 	public static GameObject Child(GameObject parent, string name, bool active)
