@@ -49,13 +49,7 @@ public class CellWorld : MonoBehaviour
 					teleporter.Initalize(this, new Vector2(x + 0.5f, y + 0.5f) * cellSize);
 					AddEntity(teleporter);
 				}
-			}
-		}
-		for (int x = 0; x < cellX; x++)
-		{
-			for (int y = 0; y < cellY; y++)
-			{
-				if (lines[cellY - 1 - y][x] == '.' && GetEnv(x, y - 1) == Env.Ground)
+				else if (c == '.' && GetEnv(x, y - 1) == Env.Ground)
 				{
 					spots.Add(new Vector2(x + 0.5f, y + 0.5f) * cellSize);
 				}
