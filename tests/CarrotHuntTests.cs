@@ -102,6 +102,16 @@ public class CarrotHuntTests
 		Assert.Null(game.rules.GetWinner());
 	}
 
+	/// <summary>
+	/// The UI color a local player gets in an offline or online game.
+	/// </summary>
+	private static Color LocalColor(Player player, bool online)
+	{
+		player.game.onlineGame = online;
+		player.Initialize(true, player.game, player.input, player.rabbitPrefab, player.colorIndex, 0, "");
+		return player.UIColor;
+	}
+
 	[Fact]
 	public void PlayersGetIDsInOrderDistinctColorsAndTheirSidesKeyboards()
 	{
@@ -110,15 +120,16 @@ public class CarrotHuntTests
 		Assert.Equal(5, game.playerList.Select(p => p.colorIndex).Distinct().Count());
 		Assert.Same(game.input_2P_keyboard_playerLeft, game.playerLeft.input);
 		Assert.Same(game.input_2P_keyboard_playerRight, game.playerRight.input);
-		Assert.Equal(game.colorUIPlayerLeft, game.playerLeft.UIColor);
-		Assert.Equal(game.colorUIPlayerRight, game.playerRight.UIColor);
 		Assert.All(game.playerList.Skip(2), p => Assert.Equal(3, ((PlayerAI)p).playerAILevel));
 		Assert.All(game.playerList.Skip(2), p => Assert.Equal(game.colorUI[p.colorIndex], p.UIColor));
+		Assert.Equal(game.colorUIPlayerLeft, LocalColor(game.playerLeft, false));
+		Assert.Equal(game.colorUIPlayerRight, LocalColor(game.playerRight, false));
+		Assert.Equal(game.colorUI[game.playerRight.colorIndex], LocalColor(game.playerRight, true));
 
 		game = Play("CUSTOM_LOCAL_COUNT=3", "CUSTOM_CH_BOT_COUNT=1");
 		Assert.Equal(2, game.playerList.Count);
 		Assert.Same(game.input_1P_keyboard, game.playerMain.input);
-		Assert.Equal(game.colorUISinglePlayer, game.playerMain.UIColor);
+		Assert.Equal(game.colorUISinglePlayer, LocalColor(game.playerMain, false));
 	}
 
 	[Fact]
