@@ -12,6 +12,7 @@ public static partial class Scenes
 		Engine.levels["VersionCheck"] = VersionCheck;
 		Engine.levels["Upgrade"] = Upgrade;
 		Engine.levels["StartMenu"] = StartMenu;
+		Engine.levels["Level01"] = Level01;
 	}
 
 	public static GameObject Child(GameObject parent, string name, bool active)
