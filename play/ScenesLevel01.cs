@@ -6,7 +6,7 @@ public static partial class Scenes
 	/// <summary>
 	/// The level: the game (active, so it becomes GameIF's game) with its prefabs, colors and, in
 	/// children that Connection.StartGame activates, its inputs, HUD, menus, camera, listener and
-	/// overlay; and the MenuSceneDestroyer that removes what is left of the menu.
+	/// overlay; its touch controls; and the MenuSceneDestroyer that removes what is left of the menu.
 	/// </summary>
 	public static void Level01()
 	{
@@ -44,12 +44,20 @@ public static partial class Scenes
 		game.input_2P_keyboard_playerRight = Child(inputs, "Input_2P_Keyboard_Right", false).AddComponent<InputKeyboard>();
 		game.playerInputNone = Child(inputs, "Input_None", false).AddComponent<InputAbstraction>();
 		game.input_network = Child(inputs, "Input_Network", false).AddComponent<InputNetwork>();
-		// The touch controls (issue 7) give no input yet.
-		game.input_1P_arrowsLeft = Child(inputs, "Input_1P_ArrowsLeft", false).AddComponent<InputAbstraction>();
-		game.input_1P_arrowsRight = Child(inputs, "Input_1P_ArrowsRight", false).AddComponent<InputAbstraction>();
-		game.input_1P_joystick = Child(inputs, "Input_1P_Joystick", false).AddComponent<InputAbstraction>();
-		game.input_2P_joystick_playerLeft = Child(inputs, "Input_2P_Joystick_Left", false).AddComponent<InputAbstraction>();
-		game.input_2P_joystick_playerRight = Child(inputs, "Input_2P_Joystick_Right", false).AddComponent<InputAbstraction>();
+		// The touch controls, hidden until the HUD shows the one in use: outside the game's object,
+		// whose children Connection.StartGame activates.
+		GameObject touch = new GameObject("TouchControls");
+		game.input_1P_arrowsLeft = Arrows(touch, "Input_1P_ArrowsLeft", 0, 1, true);
+		game.input_1P_arrowsRight = Arrows(touch, "Input_1P_ArrowsRight", 0, 1, false);
+		game.input_2P_arrowsLeft_playerLeft = Arrows(touch, "Input_2P_ArrowsLeft_Left", 0, 0.5f, true);
+		game.input_2P_arrowsLeft_playerRight = Arrows(touch, "Input_2P_ArrowsLeft_Right", 0.5f, 1, true);
+		game.input_2P_arrowsRight_playerLeft = Arrows(touch, "Input_2P_ArrowsRight_Left", 0, 0.5f, false);
+		game.input_2P_arrowsRight_playerRight = Arrows(touch, "Input_2P_ArrowsRight_Right", 0.5f, 1, false);
+		game.input_1P_joystick = Child(touch, "Input_1P_Joystick", false).AddComponent<InputJoystick>();
+		game.input_2P_joystick_playerLeft = Child(touch, "Input_2P_Joystick_Left", false).AddComponent<InputJoystick>();
+		InputJoystick joystickRight = Child(touch, "Input_2P_Joystick_Right", false).AddComponent<InputJoystick>();
+		joystickRight.centre.x = 0.85f;
+		game.input_2P_joystick_playerRight = joystickRight;
 
 		GameObject hud = Child(root, "HUD", false);
 		game.hud = hud.AddComponent<GameHUD>();
@@ -94,6 +102,13 @@ public static partial class Scenes
 			Child(world.beautifulWorld, name, false).AddComponent<AudioSource>();
 		}
 		return Engine.Prefab(world);
+	}
+
+	private static InputArrows Arrows(GameObject parent, string name, float xMin, float xMax, bool arrowsLeft)
+	{
+		InputArrows input = Child(parent, name, false).AddComponent<InputArrows>();
+		(input.xMin, input.xMax, input.arrowsLeft) = (xMin, xMax, arrowsLeft);
+		return input;
 	}
 
 	private static InputKeyboard Keyboard(GameObject parent, string name, KeyCode left, KeyCode right, KeyCode jump)

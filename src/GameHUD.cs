@@ -18,9 +18,30 @@ public class GameHUD : MonoBehaviour
 		game = (ActualGame)GameIF.GetGame();
 	}
 
-	public void InitializeArrows1P(InputAbstraction input, Color color) { }
-	public void InitializeJoystick1P(InputAbstraction input, Color color) { }
-	public void InitializeArrows2P(InputAbstraction inputLeft, InputAbstraction inputRight, Color colorLeft, Color colorRight) { }
+	public void InitializeArrows1P(InputAbstraction input, Color color)
+	{
+		Show(input, color);
+	}
+
+	public void InitializeJoystick1P(InputAbstraction input, Color color)
+	{
+		Show(input, color);
+	}
+
+	public void InitializeArrows2P(InputAbstraction inputLeft, InputAbstraction inputRight, Color colorLeft, Color colorRight)
+	{
+		Show(inputLeft, colorLeft);
+		Show(inputRight, colorRight);
+	}
+
+	/// <summary>
+	/// Shows a touch control's graphic in its player's color.
+	/// </summary>
+	private static void Show(InputAbstraction input, Color color)
+	{
+		input.gameObject.active = true;
+		((InputTouch)input).color = color;
+	}
 
 	private void Update()
 	{
