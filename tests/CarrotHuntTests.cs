@@ -10,9 +10,15 @@ public class CarrotHuntTests
 	/// The menu with the given settings ("KEY=VALUE", numbers saved as ints), play pressed, and
 	/// Level01 loaded and started.
 	/// </summary>
-	private static ActualGame Play(params string[] prefs)
+	internal static ActualGame Play(params string[] prefs)
+	{
+		return Play(RuntimePlatform.LinuxEditor, prefs);
+	}
+
+	internal static ActualGame Play(RuntimePlatform platform, params string[] prefs)
 	{
 		Connection connection = ConnectionTests.StartMenu();
+		Application.platform = platform;
 		PlayerPrefs.SetString("GAME_MODE", "GAME_MODE_CUSTOM");
 		PlayerPrefs.SetString("CUSTOM_GAME_MODE", "GAME_MODE_CARROTHUNT");
 		foreach (string[] pair in prefs.Select(p => p.Split('=')))
@@ -31,7 +37,7 @@ public class CarrotHuntTests
 		return connection.game;
 	}
 
-	private static void RunUntil(ActualGame game, Phase phase)
+	internal static void RunUntil(ActualGame game, Phase phase)
 	{
 		for (int i = 0; i < 50000 && game.phase != phase; i++)
 		{
