@@ -132,6 +132,8 @@ namespace UnityEngine
 		public Component observed;
 		public NetworkViewID viewID;
 
+		public static NetworkView Find(NetworkViewID viewID) { return Network.Views().Find(v => v.viewID == viewID); }
+
 		public void RPC(string name, RPCMode mode, params object[] args)
 		{
 			bool all = mode == RPCMode.All || mode == RPCMode.AllBuffered || mode == RPCMode.Server && Network.isServer;
@@ -481,7 +483,7 @@ namespace UnityEngine
 		}
 
 		// The live views of the scene, or of one object and its children.
-		private static List<NetworkView> Views(GameObject go = null)
+		internal static List<NetworkView> Views(GameObject go = null)
 		{
 			return (go == null ? Engine.objects : Tree(go)).SelectMany(o => o.components.OfType<NetworkView>()).Where(v => !v.destroyed).ToList();
 		}
