@@ -491,6 +491,7 @@ public class Connection : MonoBehaviour
 		if (loadedLevelName == "StartMenu") {
 			launchingGame = false;
 			connectingMessage.active = false;
+			connectingStartTime = -1;
 		}
 	}
 
