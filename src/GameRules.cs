@@ -145,7 +145,7 @@ public abstract class GameRules
 			p.totalNumberOfDeaths += p.deaths;
 			p.totalCarrotsTaken += p.carrotsTaken;
 		}
-		Player winner = game.GetWinner();
+		Player winner = game.winner = GetWinner(); // Kept for a client's ActualGame.GetWinner
 		if (winner)
 		{
 			winner.totalGamesWon++;
