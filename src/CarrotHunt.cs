@@ -36,7 +36,7 @@ public class CarrotHunt : GameRules
 		base.StartGame();
 		for (int i = 0; i < CARROT_COUNT && game.isServer; i++)
 		{
-			SpawnCarrot();
+			SpawnCarrot(++carrotIdCounter, game.world.RandomSpot());
 		}
 	}
 
@@ -48,7 +48,7 @@ public class CarrotHunt : GameRules
 		}
 		else if (Time.time > carrotDue)
 		{
-			SpawnCarrot();
+			SpawnCarrot(++carrotIdCounter, game.world.RandomSpot());
 		}
 	}
 
@@ -63,14 +63,20 @@ public class CarrotHunt : GameRules
 		return player.carrotsTaken;
 	}
 
-	private void SpawnCarrot()
+	/// <summary>
+	/// A carrot at pos; the server's carrots go to the clients with their ID.
+	/// </summary>
+	public void SpawnCarrot(int carrotId, Vector2 pos)
 	{
 		CellWorld world = game.world;
-		Vector2 pos = world.RandomSpot();
 		Carrot carrot = Object.Instantiate(world.carrotPrefab, pos, Quaternion.identity) as Carrot;
-		carrot.carrotId = ++carrotIdCounter;
+		carrot.carrotId = carrotId;
 		carrot.Initalize(this, world, pos);
 		world.AddEntity(carrot);
 		carrotList.Add(carrot);
+		if (game.isServer && game.onlineGame)
+		{
+			Messenger.GetMessenger().SendSpawnCarrot(carrotId, pos);
+		}
 	}
 }

@@ -5,5 +5,22 @@ using UnityEngine;
 /// </summary>
 public class InputNetwork : InputAbstraction
 {
-	public void ReceiveDataFromClient(bool jump, float lateralControl, float timestamp) { }
+	private bool jump;
+	private float lateralControl;
+
+	public void ReceiveDataFromClient(bool jump, float lateralControl, float timestamp)
+	{
+		this.jump = jump;
+		this.lateralControl = lateralControl;
+	}
+
+	public override float GetLateralControl()
+	{
+		return lateralControl;
+	}
+
+	public override bool GetJump()
+	{
+		return jump;
+	}
 }

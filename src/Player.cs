@@ -101,7 +101,7 @@ public class Player : MonoBehaviour
 		if (respawnDelay > 0 && !game.isPaused())
 		{
 			respawnDelay -= Time.deltaTime;
-			if (respawnDelay <= 0)
+			if (respawnDelay <= 0 && game.isServer)
 			{
 				world.SpawnRabbit(this, true);
 			}
@@ -114,10 +114,16 @@ public class Player : MonoBehaviour
 	}
 
 	/// <summary>
-	/// On a client, the rabbit follows the server's position and speed.
+	/// On a client, the rabbit follows the server's position and speed. The server respawns rabbits:
+	/// a dead one comes back here where the server's is, once the respawn delay is over.
 	/// </summary>
 	public void ReceiveDataFromServer(Vector3 position, Vector3 speed, float timestamp)
 	{
+		if (!rabbit && respawnDelay <= 0)
+		{
+			transform.position = position;
+			world.SpawnRabbit(this, false);
+		}
 		if (rabbit)
 		{
 			rabbit.pos = position;

@@ -37,6 +37,10 @@ public class Rabbit : PhysicCellEntity
 			victim.player.deaths++;
 			game.rules.OnKill(player, victim.player);
 			victim.player.Die();
+			if (game.onlineGame)
+			{
+				Messenger.GetMessenger().SendKill(player.playerID, victim.player.playerID);
+			}
 			speed.y = jumpSpeed / 2;
 		}
 	}
