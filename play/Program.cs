@@ -19,6 +19,7 @@ public static class Program
 		float seconds = float.MaxValue;
 		bool fast = false;
 		bool menu = false;
+		string join = null;
 		for (int i = 0; i < args.Length; i++)
 		{
 			switch (args[i])
@@ -49,6 +50,9 @@ public static class Program
 				case "--menu":
 					menu = true;
 					break;
+				case "--join":
+					join = args[++i];
+					break;
 				default:
 					Console.Error.WriteLine("Unknown option " + args[i]);
 					return 2;
@@ -58,13 +62,31 @@ public static class Program
 		Scenes.Register();
 		SpriteText.textSet = PrintHudMessage;
 		UpgradeWatch.LoadFirstLevel();
-		if (!menu)
+		Connection connection = Connection.GetConnection();
+		if (join != null)
 		{
-			Connection.GetConnection().CreateGameAsServer(); // The menu's play button
+			connection.ConnectToIP(join); // The menu's join button, with the address typed in
+		}
+		else if (!menu)
+		{
+			connection.CreateGameAsServer(); // The menu's play button
 		}
 		Report report = new Report();
 		Stopwatch clock = Stopwatch.StartNew();
-		while (Time.time < seconds && !report.Print())
+		// A client stops when it is back at the menu (or failed to join), a host after the
+		// scoreboard; a game still on is then quit from the pause menu, the host's with its clients.
+		Run(() => Time.time < seconds && !report.Print() && (join == null || connection.game != null || connection.connectingMessage.active), fast, clock);
+		if (connection.game != null && connection.game.IsInitialized())
+		{
+			connection.game.pauseMenu.Quit();
+			Run(() => !report.Print(), fast, clock);
+		}
+		return 0;
+	}
+
+	private static void Run(Func<bool> running, bool fast, Stopwatch clock)
+	{
+		while (running())
 		{
 			Engine.Step(FRAME);
 			if (!fast)
@@ -76,7 +98,6 @@ public static class Program
 				}
 			}
 		}
-		return 0;
 	}
 
 	/// <summary>

@@ -51,9 +51,22 @@ public static partial class Scenes
 		GameObject messenger = new GameObject("Messenger");
 		messenger.AddComponent<NetworkView>();
 		connection.messengerPrefab = Engine.Prefab(messenger.AddComponent<Messenger>());
+		connection.messengerPrefab.streamerPrefab = Streaming<Streamer>();
+		connection.messengerPrefab.multiStreamerPrefab = Streaming<MultiStreamer>();
 
 		StartMenu menu = new GameObject("StartMenu").AddComponent<StartMenu>();
 		menu.helpPageBack = connection.helpPage_Back;
 		connection.menu = menu;
+	}
+
+	/// <summary>
+	/// A streamer's prefab: the streamer and a NetworkView that observes it.
+	/// </summary>
+	private static T Streaming<T>() where T : MonoBehaviour, new()
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		T streamer = go.AddComponent<T>();
+		go.AddComponent<NetworkView>().observed = streamer;
+		return Engine.Prefab(streamer);
 	}
 }
