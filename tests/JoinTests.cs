@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class JoinTests
+{
+	private readonly List<string> hud = new List<string>();
+	private readonly List<string> hostLines = new List<string>();
+
+	/// <summary>
+	/// A host process of play/ (a custom Carrot Hunt for one guest), once its level is up.
+	/// </summary>
+	private Process Host(params string[] args)
+	{
+		Engine.Reset(); // Closes a server that an earlier test left open here
+		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+		foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Play.dll"), "--pref", "GAME_MODE=GAME_MODE_CUSTOM", "--pref", "CUSTOM_GAME_MODE=GAME_MODE_CARROTHUNT", "--pref", "CUSTOM_LOCAL_COUNT=1", "--pref", "CUSTOM_GUEST_COUNT=1", "--pref", "CUSTOM_CH_TIME_LIMIT=1" }.Concat(args))
+		{
+			start.ArgumentList.Add(a);
+		}
+		Process host = Process.Start(start);
+		host.BeginErrorReadLine();
+		while (hostLines.LastOrDefault() != "Phase: Waiting")
+		{
+			hostLines.Add(host.StandardOutput.ReadLine());
+		}
+		return host;
+	}
+
+	private Connection Join()
+	{
+		Connection connection = ConnectionTests.StartMenu();
+		SpriteText.textSet = t => hud.AddRange(new[] { t.Text }.Where(text => text != ""));
+		connection.ConnectToIP("127.0.0.1");
+		return connection;
+	}
+
+	private static void RunRealTime(float seconds, Action each = null)
+	{
+		for (float t = 0; t < seconds; t += Program.FRAME)
+		{
+			Engine.Step(Program.FRAME);
+			each?.Invoke();
+			Thread.Sleep(20);
+		}
+	}
+
+	[Fact]
+	public void AJoinedClientPlaysTheHostsGameAndGoesBackToTheMenuWhenTheHostQuits()
+	{
+		Process host = Host("--pref", "CUSTOM_CH_BOT_COUNT=2", "--seconds", "11");
+		Connection connection = Join();
+		HashSet<ActualGame.GamePhase> phases = new HashSet<ActualGame.GamePhase>();
+		int carrots = 0;
+		RunRealTime(6, () => phases.Add(connection.game && connection.game.IsInitialized() ? connection.game.phase : ActualGame.GamePhase.Waiting));
+		ActualGame game = connection.game;
+		float[] before = game.playerList.Select(p => p.GetPos().x).ToArray();
+		RunRealTime(9, () => carrots = game ? game.playerList.Sum(p => p.carrotsTaken) : carrots);
+		host.WaitForExit();
+		hostLines.AddRange(host.StandardOutput.ReadToEnd().Split('\n'));
+
+		Assert.Equal(new[] { ActualGame.GamePhase.Warmup, ActualGame.GamePhase.Playing }, phases.Where(p => p != ActualGame.GamePhase.Waiting));
+		Assert.NotEqual(before, game.playerList.Select(p => p.GetPos().x).ToArray()); // Moved by the host's stream
+		Assert.Equal(Players(hostLines), game.playerList.OrderBy(p => p.playerID).Select(p => p.playerID + " " + p.colorIndex));
+		Assert.Equal(hostLines.Count(l => l.StartsWith("Carrot taken")), carrots);
+		Assert.Null(connection.game);
+		Assert.Equal("StartMenu", connection.loadedLevelName);
+		Assert.DoesNotContain("Connection lost", hud);
+	}
+
+	[Fact]
+	public void AFullGameIsRefusedBothByTheHostsConnectionLimitAndByItsMessenger()
+	{
+		Process host = Host("--pref", "CUSTOM_CH_BOT_COUNT=5", "--seconds", "6");
+		TcpClient other = new TcpClient("127.0.0.1", 25001); // Takes the one guest connection (refused by the full game, it stays)
+		Thread.Sleep(300);
+		Connection connection = Join();
+		RunRealTime(0.5f);
+		ConnectionTests.Run(11);
+		Assert.Equal(new[] { "Game is full" }, hud.Distinct()); // And no "Connection could not be established"
+		other.Close();
+		Thread.Sleep(300);
+		hud.Clear();
+		connection.ConnectToIP("127.0.0.1"); // Six players already: the messenger refuses
+		RunRealTime(0.5f);
+		host.WaitForExit();
+		Assert.Equal(new[] { "Game is full" }, hud.Distinct());
+		Assert.False(connection.connectingMessage.active);
+		Assert.Null(GameObject.Find("Messenger"));
+		Assert.Equal("StartMenu", connection.loadedLevelName);
+	}
+
+	[Fact]
+	public void APendingClientLeavingAndAnUnknownNetworkPlayerLeaveThePlayersAsTheyAre()
+	{
+		ActualGame game = CarrotHuntTests.Play("CUSTOM_GUEST_COUNT=1");
+		Messenger messenger = Messenger.GetMessenger();
+		TcpClient client = new TcpClient("127.0.0.1", 25001);
+		RunRealTime(0.2f);
+		NetworkPlayer pending = messenger.pendingClients.Single();
+		client.Close();
+		RunRealTime(0.2f);
+		Assert.Empty(messenger.pendingClients);
+		Connection.GetConnection().OnPlayerDisconnected(pending);
+		Assert.Equal(3, game.playerList.Count);
+		Assert.Null(messenger.multiStreamer);
+	}
+
+	[Fact]
+	public void TheRabbitsStreamClampsPositionAndSpeedAtTheirBoundsAndIgnoresAStalePacket()
+	{
+		ActualGame game = CarrotHuntTests.Play("CUSTOM_CH_BOT_COUNT=0");
+		ConnectionTests.Run(1.5f);
+		MultiStreamer host = new GameObject("Host").AddComponent<MultiStreamer>();
+		MultiStreamer client = new GameObject("Client").AddComponent<MultiStreamer>();
+		host.Initialize(game.playerList.ToArray(), true);
+		client.Initialize(game.playerList.ToArray(), false);
+		ConnectionTests.Run(0.1f);
+		Rabbit rabbit = game.playerMain.rabbit;
+		(rabbit.pos, rabbit.speed) = (new Vector2(-3, 1000), new Vector2(99, -99));
+		BitStream sent = new BitStream();
+		host.SerializeRabbits(sent);
+		float lastValid = client.lastValidPacketTime;
+		client.UnserializeRabbits(new BitStream(sent.ToArray()), new NetworkMessageInfo { timestamp = Network.time - 0.2 });
+		Assert.Equal(new Vector2(-3, 1000), rabbit.pos);
+		Assert.Equal(lastValid, client.lastValidPacketTime);
+		client.UnserializeRabbits(new BitStream(sent.ToArray()), new NetworkMessageInfo { timestamp = Network.time });
+		Assert.Equal(new Vector2(0, 65535 / 65536f * (game.world.cellY + 4)), rabbit.pos);
+		Assert.Equal(new Vector2(255 / 256f * 31 - 16, -16), rabbit.speed);
+		Assert.Equal(Time.time, client.lastValidPacketTime);
+	}
+
+	private static IEnumerable<string> Players(IEnumerable<string> lines)
+	{
+		return lines.Select(l => Regex.Match(l, @"^(Joined: )?Player (\d+): .*, color (\d+)")).Where(m => m.Success).Select(m => m.Groups[2] + " " + m.Groups[3]);
+	}
+}
