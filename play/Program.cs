@@ -20,6 +20,7 @@ public static class Program
 		bool fast = false;
 		bool menu = false;
 		string join = null;
+		bool joinList = false;
 		for (int i = 0; i < args.Length; i++)
 		{
 			switch (args[i])
@@ -53,6 +54,9 @@ public static class Program
 				case "--join":
 					join = args[++i];
 					break;
+				case "--join-list":
+					joinList = true;
+					break;
 				default:
 					Console.Error.WriteLine("Unknown option " + args[i]);
 					return 2;
@@ -67,20 +71,34 @@ public static class Program
 		{
 			connection.ConnectToIP(join); // The menu's join button, with the address typed in
 		}
-		else if (!menu)
+		else if (!menu && !joinList)
 		{
 			connection.CreateGameAsServer(); // The menu's play button
 		}
 		Report report = new Report();
 		Stopwatch clock = Stopwatch.StartNew();
+		if (joinList)
+		{
+			// The menu's list of public games: once a game is listed, join is pressed on the first
+			HostData[] list = connection.masterServerManager.hostList;
+			Run(() => Time.time < seconds && (list = connection.masterServerManager.hostList).Length == 0, fast, clock);
+			Console.WriteLine("Public games: " + list.Length);
+			Array.ForEach(list, h => Console.WriteLine("  " + h.gameName));
+			if (list.Length > 0)
+			{
+				connection.ConnectToHost(list[0]);
+			}
+		}
 		// A client stops when it is back at the menu (or failed to join), a host after the
 		// scoreboard; a game still on is then quit from the pause menu, the host's with its clients.
-		Run(() => Time.time < seconds && !report.Print() && (join == null || connection.game != null || connection.connectingMessage.active), fast, clock);
+		Run(() => Time.time < seconds && !report.Print() && (join == null && !joinList || connection.game != null || connection.connectingMessage.active), fast, clock);
 		if (connection.game != null && connection.game.IsInitialized())
 		{
 			connection.game.pauseMenu.Quit();
 			Run(() => !report.Print(), fast, clock);
 		}
+		Engine.Step(FRAME); // The menu's first frame: Connection has left the level
+		Engine.Broadcast("OnApplicationQuit"); // As the engine does on quitting
 		return 0;
 	}
 
