@@ -159,8 +159,9 @@ namespace UnityEngine
 		private static double nextState;
 		internal static int port;
 
-		// What the connection test answers: no tester can be reached from here. Tests may set it.
-		public static ConnectionTesterStatus connectionTestResult = ConnectionTesterStatus.Error;
+		// What the connection test (and its NAT test) answers: no tester can be reached from here.
+		// Tests may set them.
+		public static ConnectionTesterStatus connectionTestResult = ConnectionTesterStatus.Error, natTestResult = ConnectionTesterStatus.Error;
 		public static float sendRate = 15;
 		public static bool isServer { get; private set; }
 		public static bool isClient { get; private set; }
@@ -263,7 +264,7 @@ namespace UnityEngine
 		public static bool HavePublicAddress() { return false; }
 		public static ConnectionTesterStatus TestConnection(bool forceTest) { return connectionTestResult; }
 		public static ConnectionTesterStatus TestConnection() { return connectionTestResult; }
-		public static ConnectionTesterStatus TestConnectionNAT() { return connectionTestResult; }
+		public static ConnectionTesterStatus TestConnectionNAT() { return natTestResult; }
 
 		internal static void Later(string message, params object[] args) { queue.Enqueue(() => Engine.Broadcast(message, args)); }
 
@@ -299,7 +300,7 @@ namespace UnityEngine
 		{
 			Close();
 			queue.Clear();
-			(connectionTestResult, sendRate, lastId, nextState) = (ConnectionTesterStatus.Error, 15, 0, 0);
+			(connectionTestResult, natTestResult, sendRate, lastId, nextState) = (ConnectionTesterStatus.Error, ConnectionTesterStatus.Error, 15, 0, 0);
 			MasterServer.hosts = new HostData[0];
 		}
 
