@@ -17,7 +17,7 @@ public class JoinTests
 	/// <summary>
 	/// A host process of play/ (a custom Carrot Hunt for one guest), once its level is up.
 	/// </summary>
-	private Process Host(params string[] args)
+	internal Process Host(params string[] args)
 	{
 		Engine.Reset(); // Closes a server that an earlier test left open here
 		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
@@ -42,7 +42,7 @@ public class JoinTests
 		return connection;
 	}
 
-	private static void RunRealTime(float seconds, Action each = null)
+	internal static void RunRealTime(float seconds, Action each = null)
 	{
 		for (float t = 0; t < seconds; t += Program.FRAME)
 		{
