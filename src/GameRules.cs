@@ -32,10 +32,17 @@ public abstract class GameRules
 	/// </summary>
 	protected void LoadOptions(string timeLimitKey, string botCountKey, string botLevelKey, int defaultBotCount)
 	{
-		bool custom = PlayerPrefs.GetString(GOpt.GAME_MODE) == GOpt.GAME_MODE_CUSTOM;
-		timeLimit = 60 * (custom ? PlayerPrefs.GetInt(timeLimitKey, Parameters.DEFAULT_GAME_DURATION) : Parameters.DEFAULT_GAME_DURATION);
-		game.playerAICount = custom ? PlayerPrefs.GetInt(botCountKey, defaultBotCount) : defaultBotCount;
-		game.playerAILevel = custom ? PlayerPrefs.GetInt(botLevelKey, Parameters.DEFAULT_BOT_LEVEL) : Parameters.DEFAULT_BOT_LEVEL;
+		timeLimit = 60 * Option(timeLimitKey, Parameters.DEFAULT_GAME_DURATION);
+		game.playerAICount = Option(botCountKey, defaultBotCount);
+		game.playerAILevel = Option(botLevelKey, Parameters.DEFAULT_BOT_LEVEL);
+	}
+
+	/// <summary>
+	/// A custom game's option, or the preset default.
+	/// </summary>
+	protected static int Option(string key, int preset)
+	{
+		return PlayerPrefs.GetString(GOpt.GAME_MODE) == GOpt.GAME_MODE_CUSTOM ? PlayerPrefs.GetInt(key, preset) : preset;
 	}
 
 	/// <summary>

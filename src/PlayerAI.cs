@@ -4,8 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// A player moved by the computer. Its rabbit heads for a carrot (in Carrot Hunt) or a rabbit (in
-/// the other modes), on a path planned over the moves grid. playerAILevel 1 runs slower and picks
-/// any target, 2 and 3 pick the nearest one, 3 runs at full speed.
+/// the other modes), on a path planned over the moves grid, and jumps onto a rabbit beside it.
+/// playerAILevel 1 runs slower and picks any target, 2 and 3 pick the nearest one, 3 runs at full
+/// speed.
 /// </summary>
 public class PlayerAI : Player
 {
@@ -104,7 +105,8 @@ public class PlayerAI : Player
 		float goal = below ? (x + 0.5f) * world.cellSize : goalX;
 		bool there = Mathf.Abs(goal - rabbit.posx) < 0.1f;
 		lateral = there ? 0 : (goal > rabbit.posx ? 1 : -1) * Mathf.Min(1, 0.5f + playerAILevel / 6f);
-		jump = below && there;
+		// Beside a rabbit on its level it jumps, at a random frame so that two bots do not jump as one.
+		jump = below && there || target is Rabbit && Mathf.Abs(target.posx - rabbit.posx) < 1 && Mathf.Abs(target.posy - rabbit.posy) < 0.5f && world.rng.Next(10) == 0;
 	}
 
 	/// <summary>

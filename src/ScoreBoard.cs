@@ -21,7 +21,7 @@ public class ScoreBoard : MonoBehaviour
 	public void RefreshScoreBoard()
 	{
 		lines = game.playerList.OrderByDescending(game.rules.GetScore)
-			.Select((p, i) => (i + 1) + ". " + p.name + ": " + p.carrotsTaken + " carrots, " + p.kills + " kills, " + p.deaths + " deaths")
+			.Select((p, i) => (i + 1) + ". " + p.name + ": " + (game.rules is Deathmatch ? p.deathmatchPoints + " points, " : p.carrotsTaken + " carrots, ") + p.kills + " kills, " + p.deaths + " deaths")
 			.ToList();
 	}
 
