@@ -15,6 +15,7 @@ public static partial class Scenes
 		game.ambientSoundGameObject = new List<GameObject>();
 		game.colorMultiplayer = new List<Color> { new Color(1, 0.9f, 0.2f), new Color(0.2f, 0.8f, 0.2f), new Color(0.6f, 0.3f, 0.9f), new Color(1, 0.5f, 0), new Color(0.2f, 0.8f, 0.9f), new Color(0.9f, 0.4f, 0.7f) };
 		game.colorUI = new List<Color>(game.colorMultiplayer);
+		game.colorSurvival = new List<Color> { new Color(0.3f, 0.3f, 0.3f), new Color(0.6f, 0.1f, 0.1f), new Color(0.4f, 0.25f, 0.1f) };
 		game.playerPrefab = Engine.Prefab(new GameObject("Player").AddComponent<Player>());
 		game.playerAIPrefab = Engine.Prefab(new GameObject("PlayerAI").AddComponent<PlayerAI>());
 

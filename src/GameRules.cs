@@ -63,12 +63,18 @@ public abstract class GameRules
 	{
 		for (int i = 0; i < game.playerAICount; i++)
 		{
-			PlayerAI ai = Object.Instantiate(game.playerAIPrefab, Vector3.zero, Quaternion.identity) as PlayerAI;
-			ai.playerID = game.GetNewPlayerID();
-			ai.playerAILevel = game.playerAILevel;
-			ai.Initialize(false, game, game.playerInputNone, game.rabbitPrefab, game.GetNewPlayerColor(-1), 0, "Bot " + ai.playerID);
-			game.playerList.Add(ai);
+			AddAIPlayer(game.GetNewPlayerColor(-1));
 		}
+	}
+
+	protected PlayerAI AddAIPlayer(int colorIndex)
+	{
+		PlayerAI ai = Object.Instantiate(game.playerAIPrefab, Vector3.zero, Quaternion.identity) as PlayerAI;
+		ai.playerID = game.GetNewPlayerID();
+		ai.playerAILevel = game.playerAILevel;
+		ai.Initialize(false, game, game.playerInputNone, game.rabbitPrefab, colorIndex, 0, "Bot " + ai.playerID);
+		game.playerList.Add(ai);
+		return ai;
 	}
 
 	/// <summary>

@@ -86,14 +86,15 @@ public class Player : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The rabbit leaves the world; a new one comes after RESPAWN_DELAY seconds of play.
+	/// The rabbit leaves the world; a new one comes after RESPAWN_DELAY seconds of play while the
+	/// player is in the game.
 	/// </summary>
 	public void Die()
 	{
 		transform.position = rabbit.pos;
 		rabbit.RemoveFromScene();
 		rabbit = null;
-		respawnDelay = RESPAWN_DELAY;
+		respawnDelay = isInGame ? RESPAWN_DELAY : 0;
 	}
 
 	protected virtual void Update()

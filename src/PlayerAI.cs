@@ -4,9 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// A player moved by the computer. Its rabbit heads for a carrot (in Carrot Hunt) or a rabbit (in
-/// the other modes), on a path planned over the moves grid, and jumps onto a rabbit beside it.
-/// playerAILevel 1 runs slower and picks any target, 2 and 3 pick the nearest one, 3 runs at full
-/// speed.
+/// the other modes; in Survival a local player's), on a path planned over the moves grid, and
+/// jumps onto a rabbit beside it. playerAILevel 1 runs slower and picks any target, 2 and 3 pick
+/// the nearest one, 3 runs at full speed.
 /// </summary>
 public class PlayerAI : Player
 {
@@ -85,7 +85,7 @@ public class PlayerAI : Player
 		}
 		if (!target)
 		{
-			List<CellEntity> targets = game.rules is CarrotHunt ? ((CarrotHunt)game.rules).carrotList.ToList<CellEntity>() : world.rabbitList.Where(r => r != rabbit).ToList<CellEntity>();
+			List<CellEntity> targets = game.rules is CarrotHunt ? ((CarrotHunt)game.rules).carrotList.ToList<CellEntity>() : world.rabbitList.Where(r => r != rabbit && (r.player.local || !(game.rules is Survival))).ToList<CellEntity>();
 			target = targets.Count == 0 ? null : playerAILevel == 1 ? targets[world.rng.Next(targets.Count)] : targets.OrderBy(t => (t.pos - rabbit.pos).magnitude).First();
 		}
 		int x = world.Cell(rabbit.posx);
