@@ -23,6 +23,11 @@ public static partial class Scenes
 		game.rabbitPrefab = rabbit.AddComponent<Rabbit>();
 		game.rabbitPrefab.size = new Vector2(0.8f, 0.8f);
 		game.rabbitPrefab.audioCarrotCapture = rabbit.AddComponent<AudioSource>();
+		GameObject deadRabbit = new GameObject("DeadRabbit");
+		game.rabbitPrefab.deadRabbitPrefab = deadRabbit.AddComponent<DeadRabbit>();
+		game.rabbitPrefab.deadRabbitPrefab.size = new Vector2(0.8f, 0.4f);
+		deadRabbit.AddComponent<AudioRandom>().audioSources = new List<AudioSource> { deadRabbit.AddComponent<AudioSource>(), deadRabbit.AddComponent<AudioSource>() };
+		Engine.Prefab(deadRabbit);
 		Engine.Prefab(rabbit);
 
 		GameObject carrotObject = new GameObject("Carrot");

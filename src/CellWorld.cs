@@ -83,10 +83,14 @@ public class CellWorld : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Gives the player a new rabbit, at a random spot or where the player was.
+	/// Gives the player a new rabbit, at a random spot or where the player was, in place of its corpse.
 	/// </summary>
 	public void SpawnRabbit(Player player, bool randomPosition)
 	{
+		if (player.deadRabbit)
+		{
+			player.deadRabbit.RemoveFromScene();
+		}
 		Vector2 pos = randomPosition ? RandomSpot() : player.GetPos();
 		Rabbit rabbit = Instantiate(player.rabbitPrefab, pos, Quaternion.identity) as Rabbit;
 		rabbit.player = player;

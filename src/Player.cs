@@ -86,12 +86,15 @@ public class Player : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The rabbit leaves the world; a new one comes after RESPAWN_DELAY seconds of play while the
+	/// The rabbit leaves its corpse; a new one comes after RESPAWN_DELAY seconds of play while the
 	/// player is in the game.
 	/// </summary>
 	public void Die()
 	{
 		transform.position = rabbit.pos;
+		deadRabbit = Instantiate(rabbit.deadRabbitPrefab, rabbit.pos, Quaternion.identity) as DeadRabbit;
+		deadRabbit.Initalize(world, rabbit.pos);
+		world.AddEntity(deadRabbit);
 		rabbit.RemoveFromScene();
 		rabbit = null;
 		respawnDelay = isInGame ? RESPAWN_DELAY : 0;

@@ -8,6 +8,7 @@ public class Rabbit : PhysicCellEntity
 {
 	public Player player;
 	public AudioSource audioCarrotCapture;
+	public DeadRabbit deadRabbitPrefab;
 	public float runSpeed = 6;
 	public float jumpSpeed = 15;
 
