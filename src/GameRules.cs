@@ -148,7 +148,8 @@ public abstract class GameRules
 	public virtual void OnLastActionUpdate() { }
 
 	/// <summary>
-	/// The game is over: totals, the winner's win, the win or lose sound, then the scoreboard.
+	/// The game is over: totals, the winner's win, the local players' totals to the leaderboards, the
+	/// win or lose sound, then the scoreboard.
 	/// </summary>
 	public virtual void OnLastActionOver()
 	{
@@ -162,6 +163,15 @@ public abstract class GameRules
 		if (winner)
 		{
 			winner.totalGamesWon++;
+		}
+		foreach (Player p in game.playerList.Where(p => p.local))
+		{
+			OpenFeintIF.SetHighScore("LDB_KILLS", p.totalNumberOfKills);
+			OpenFeintIF.SetHighScore("LDB_CARROTS", p.totalCarrotsTaken);
+			if (!(this is Survival))
+			{
+				OpenFeintIF.SetHighScore(this is Deathmatch ? "LDB_DM_WON" : "LDB_CH_WON", p.totalGamesWon);
+			}
 		}
 		Play(winner && winner.local ? game.audioWinGame : game.audioLoseGame);
 		game.StartPhase(ActualGame.GamePhase.ScoreBoard, 0, true);

@@ -20,6 +20,8 @@ public class OpenFeintIF : MonoBehaviour
             return;
         }
 
+        isAndroid = Application.platform == RuntimePlatform.Android;
+        isIOS = Application.platform == RuntimePlatform.IPhonePlayer;
         if(!isIOS && !isAndroid)
         {
         }
@@ -33,11 +35,11 @@ public class OpenFeintIF : MonoBehaviour
         
         if(isIOS)
         {
-
+            OpenFeintPlugin.UnlockAchievement(achievementID);
         }
         else if(isAndroid)
         {
-
+            OpenFeintPlugin.UnlockAchievement(achievementID);
         }
     }
 
@@ -47,11 +49,11 @@ public class OpenFeintIF : MonoBehaviour
 
         if(isIOS)
         {
-
+            OpenFeintPlugin.LaunchDashboard();
         }
         else if(isAndroid)
         {
-
+            OpenFeintPlugin.LaunchDashboard();
         }
     }
 
@@ -69,10 +71,11 @@ public class OpenFeintIF : MonoBehaviour
         
         if(isIOS)
         {
-
+            OpenFeintPlugin.SubmitScore(leaderboardId, score);
         }
         else if(isAndroid)
         {
+            OpenFeintPlugin.SubmitScore(leaderboardId, score);
         }
 
     }
