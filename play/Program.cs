@@ -48,6 +48,14 @@ public static class Program
 					UpgradeWatch.option = args[i];
 					menu = true;
 					break;
+				case "--platform":
+					if (args[++i] != "Android" && args[i] != "IPhonePlayer")
+					{
+						Console.Error.WriteLine("Platform " + args[i] + " refused: Android or IPhonePlayer only");
+						return 2;
+					}
+					Application.platform = Enum.Parse<RuntimePlatform>(args[i]);
+					break;
 				case "--menu":
 					menu = true;
 					break;

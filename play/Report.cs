@@ -5,12 +5,14 @@ using UnityEngine;
 
 /// <summary>
 /// Prints what the level shows: its players (and those who join or leave), each phase change,
-/// each carrot taken, at the scoreboard the ranking and the winner, and the return to the menu.
+/// each carrot taken and kill, at the scoreboard the ranking, the winner (in Survival the time
+/// survived) and what the OpenFeint stand-in received, and the return to the menu.
 /// </summary>
 public class Report
 {
 	private ActualGame.GamePhase? phase;
 	private Dictionary<Player, int> carrots = new Dictionary<Player, int>();
+	private Dictionary<Player, int> kills = new Dictionary<Player, int>();
 
 	/// <summary>
 	/// Prints what changed since the last frame; true once a host's scoreboard is printed, or once
@@ -42,7 +44,7 @@ public class Report
 		if (changed)
 		{
 			phase = game.phase;
-			Console.WriteLine("Phase: " + phase + (phase == ActualGame.GamePhase.Playing ? " (" + game.rules.GetTimeLimitInMinutes() + " min)" : ""));
+			Console.WriteLine("Phase: " + phase + (phase == ActualGame.GamePhase.Playing && game.rules.timeLimit > 0 ? " (" + game.rules.GetTimeLimitInMinutes() + " min)" : ""));
 		}
 		foreach (Player p in game.playerList)
 		{
@@ -52,12 +54,24 @@ public class Report
 				Console.WriteLine("Carrot taken by " + p.name + " (" + n + ")");
 			}
 			carrots[p] = p.carrotsTaken;
+			kills.TryGetValue(p, out before);
+			if (p.kills > before)
+			{
+				Console.WriteLine("Kill by " + p.name + " (" + p.kills + ") at " + Time.time.ToString("0.0") + " s");
+			}
+			kills[p] = p.kills;
 		}
 		if (changed && phase == ActualGame.GamePhase.ScoreBoard)
 		{
 			game.scoreBoard.lines.ForEach(Console.WriteLine);
 			Player winner = game.GetWinner();
-			Console.WriteLine(winner ? "Winner: " + winner.name + " (" + winner.carrotsTaken + " carrots)" : "No winner: a draw");
+			Console.WriteLine(game.rules is Survival ? "Time survived: " + ((Survival)game.rules).survived + " s"
+				: !winner ? "No winner: a draw"
+				: "Winner: " + winner.name + " (" + (game.rules is Deathmatch ? winner.deathmatchPoints + " points, " + winner.kills + " kills" : winner.carrotsTaken + " carrots") + ")");
+			if (OpenFeintPlugin.achievements.Count + OpenFeintPlugin.scores.Count > 0)
+			{
+				Console.WriteLine("OpenFeint: achievements [" + string.Join(", ", OpenFeintPlugin.achievements) + "], scores [" + string.Join(", ", OpenFeintPlugin.scores.Select(s => "leaderboard " + s.Key + ": " + s.Value)) + "]");
+			}
 			return game.isServer;
 		}
 		return false;
