@@ -15,6 +15,7 @@ public static partial class Scenes
 		game.ambientSoundGameObject = new List<GameObject>();
 		game.colorMultiplayer = new List<Color> { new Color(1, 0.9f, 0.2f), new Color(0.2f, 0.8f, 0.2f), new Color(0.6f, 0.3f, 0.9f), new Color(1, 0.5f, 0), new Color(0.2f, 0.8f, 0.9f), new Color(0.9f, 0.4f, 0.7f) };
 		game.colorUI = new List<Color>(game.colorMultiplayer);
+		game.colorSurvival = new List<Color> { new Color(0.3f, 0.3f, 0.3f), new Color(0.6f, 0.1f, 0.1f), new Color(0.4f, 0.25f, 0.1f) };
 		game.playerPrefab = Engine.Prefab(new GameObject("Player").AddComponent<Player>());
 		game.playerAIPrefab = Engine.Prefab(new GameObject("PlayerAI").AddComponent<PlayerAI>());
 
@@ -22,6 +23,11 @@ public static partial class Scenes
 		game.rabbitPrefab = rabbit.AddComponent<Rabbit>();
 		game.rabbitPrefab.size = new Vector2(0.8f, 0.8f);
 		game.rabbitPrefab.audioCarrotCapture = rabbit.AddComponent<AudioSource>();
+		GameObject deadRabbit = new GameObject("DeadRabbit");
+		game.rabbitPrefab.deadRabbitPrefab = deadRabbit.AddComponent<DeadRabbit>();
+		game.rabbitPrefab.deadRabbitPrefab.size = new Vector2(0.8f, 0.4f);
+		deadRabbit.AddComponent<AudioRandom>().audioSources = new List<AudioSource> { deadRabbit.AddComponent<AudioSource>(), deadRabbit.AddComponent<AudioSource>() };
+		Engine.Prefab(deadRabbit);
 		Engine.Prefab(rabbit);
 
 		GameObject carrotObject = new GameObject("Carrot");

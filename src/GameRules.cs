@@ -32,10 +32,17 @@ public abstract class GameRules
 	/// </summary>
 	protected void LoadOptions(string timeLimitKey, string botCountKey, string botLevelKey, int defaultBotCount)
 	{
-		bool custom = PlayerPrefs.GetString(GOpt.GAME_MODE) == GOpt.GAME_MODE_CUSTOM;
-		timeLimit = 60 * (custom ? PlayerPrefs.GetInt(timeLimitKey, Parameters.DEFAULT_GAME_DURATION) : Parameters.DEFAULT_GAME_DURATION);
-		game.playerAICount = custom ? PlayerPrefs.GetInt(botCountKey, defaultBotCount) : defaultBotCount;
-		game.playerAILevel = custom ? PlayerPrefs.GetInt(botLevelKey, Parameters.DEFAULT_BOT_LEVEL) : Parameters.DEFAULT_BOT_LEVEL;
+		timeLimit = 60 * Option(timeLimitKey, Parameters.DEFAULT_GAME_DURATION);
+		game.playerAICount = Option(botCountKey, defaultBotCount);
+		game.playerAILevel = Option(botLevelKey, Parameters.DEFAULT_BOT_LEVEL);
+	}
+
+	/// <summary>
+	/// A custom game's option, or the preset default.
+	/// </summary>
+	protected static int Option(string key, int preset)
+	{
+		return PlayerPrefs.GetString(GOpt.GAME_MODE) == GOpt.GAME_MODE_CUSTOM ? PlayerPrefs.GetInt(key, preset) : preset;
 	}
 
 	/// <summary>
@@ -56,12 +63,18 @@ public abstract class GameRules
 	{
 		for (int i = 0; i < game.playerAICount; i++)
 		{
-			PlayerAI ai = Object.Instantiate(game.playerAIPrefab, Vector3.zero, Quaternion.identity) as PlayerAI;
-			ai.playerID = game.GetNewPlayerID();
-			ai.playerAILevel = game.playerAILevel;
-			ai.Initialize(false, game, game.playerInputNone, game.rabbitPrefab, game.GetNewPlayerColor(-1), 0, "Bot " + ai.playerID);
-			game.playerList.Add(ai);
+			AddAIPlayer(game.GetNewPlayerColor(-1));
 		}
+	}
+
+	protected PlayerAI AddAIPlayer(int colorIndex)
+	{
+		PlayerAI ai = Object.Instantiate(game.playerAIPrefab, Vector3.zero, Quaternion.identity) as PlayerAI;
+		ai.playerID = game.GetNewPlayerID();
+		ai.playerAILevel = game.playerAILevel;
+		ai.Initialize(false, game, game.playerInputNone, game.rabbitPrefab, colorIndex, 0, "Bot " + ai.playerID);
+		game.playerList.Add(ai);
+		return ai;
 	}
 
 	/// <summary>
@@ -135,7 +148,8 @@ public abstract class GameRules
 	public virtual void OnLastActionUpdate() { }
 
 	/// <summary>
-	/// The game is over: totals, the winner's win, the win or lose sound, then the scoreboard.
+	/// The game is over: totals, the winner's win, the local players' totals to the leaderboards, the
+	/// win or lose sound, then the scoreboard.
 	/// </summary>
 	public virtual void OnLastActionOver()
 	{
@@ -149,6 +163,15 @@ public abstract class GameRules
 		if (winner)
 		{
 			winner.totalGamesWon++;
+		}
+		foreach (Player p in game.playerList.Where(p => p.local))
+		{
+			OpenFeintIF.SetHighScore("LDB_KILLS", p.totalNumberOfKills);
+			OpenFeintIF.SetHighScore("LDB_CARROTS", p.totalCarrotsTaken);
+			if (!(this is Survival))
+			{
+				OpenFeintIF.SetHighScore(this is Deathmatch ? "LDB_DM_WON" : "LDB_CH_WON", p.totalGamesWon);
+			}
 		}
 		Play(winner && winner.local ? game.audioWinGame : game.audioLoseGame);
 		game.StartPhase(ActualGame.GamePhase.ScoreBoard, 0, true);
