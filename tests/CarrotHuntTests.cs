@@ -180,9 +180,11 @@ public class CarrotHuntTests
 		int taken = game.playerMain.carrotsTaken;
 		Assert.True(taken > 0);
 		Assert.DoesNotContain(carrot, carrots);
+		rabbit.checkingCollisions = false; // A carrot may come back where the rabbit stands
 		ConnectionTests.Run(Parameters.CARROT_RESPAWN_DELAY + 0.05f);
 		Assert.Equal(CarrotHunt.CARROT_COUNT, carrots.Count);
 
+		rabbit.checkingCollisions = true;
 		game.isServer = false;
 		rabbit.pos = carrots[0].pos;
 		ConnectionTests.Run(0.1f);
