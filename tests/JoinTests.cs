@@ -114,6 +114,23 @@ public class JoinTests
 	}
 
 	[Fact]
+	public void ARemovedNetworkPlayerLeavesThePlayersTheHudAndTheWorld()
+	{
+		ActualGame game = CarrotHuntTests.Play("CUSTOM_GAME_MODE=GAME_MODE_DEATHMATCH", "CUSTOM_DM_BOT_COUNT=0");
+		CarrotHuntTests.RunUntil(game, ActualGame.GamePhase.Warmup);
+		Player guest = game.AddNetworkPlayer(9, Vector3.zero, 1, "Guest", 0, 0, 0, 0, 0, 0, 0, 0, true, 0);
+		game.world.SpawnRabbit(guest, true);
+		ConnectionTests.Run(0.1f);
+		Assert.True(game.hud.indicator.marks.ContainsKey(guest) && game.hud.deathmatchScore.displayers.ContainsKey(9));
+		game.RemoveNetworkPlayer(9);
+		ConnectionTests.Run(0.1f);
+		Assert.False(guest);
+		Assert.DoesNotContain(guest, game.playerList);
+		Assert.False(game.hud.indicator.marks.ContainsKey(guest) || game.hud.deathmatchScore.displayers.ContainsKey(9));
+		Assert.Equal(new[] { game.playerMain.rabbit }, game.world.rabbitList);
+	}
+
+	[Fact]
 	public void TheRabbitsStreamClampsPositionAndSpeedAtTheirBoundsAndIgnoresAStalePacket()
 	{
 		ActualGame game = CarrotHuntTests.Play("CUSTOM_CH_BOT_COUNT=0");

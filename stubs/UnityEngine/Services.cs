@@ -167,6 +167,7 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		public string playing;
+		public string queued;
 
 		public AnimationState this[string name]
 		{
@@ -181,7 +182,7 @@ namespace UnityEngine
 		}
 
 		public void CrossFade(string name) { playing = name; }
-		public void CrossFadeQueued(string name) { }
+		public void CrossFadeQueued(string name) { queued = name; }
 	}
 
 	public class Camera : Behaviour
