@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// What the level shows over the game: time left, players' indicators, scores and touch controls.
-/// The time shows the Warmup countdown, then the play time left: orange from
+/// The time shows the Warmup countdown, then the play time left (in Survival, the time survived): orange from
 /// Parameters.TIME_DISPLAY_TRESHOLD seconds, red from TIME_DISPLAY_TRESHOLD_RED.
 /// </summary>
 public class GameHUD : MonoBehaviour
@@ -45,13 +45,14 @@ public class GameHUD : MonoBehaviour
 
 	private void Update()
 	{
-		int left = (int)Mathf.Ceil(Mathf.Max(0, game.rules.GetTimeLeft()));
+		bool limited = game.rules.timeLimit > 0; // Survival has no limit: the time survived shows
+		int left = (int)Mathf.Ceil(limited ? Mathf.Max(0, game.rules.GetTimeLeft()) : -game.rules.GetTimeLeft());
 		string text = game.phase == ActualGame.GamePhase.Warmup ? game.PhaseSecondsLeft().ToString()
 			: game.phase == ActualGame.GamePhase.Playing ? left / 60 + ":" + (left % 60).ToString("00") : "";
 		if (text != timeText.Text)
 		{
 			timeText.Text = text;
-			timeText.SetColor(game.phase != ActualGame.GamePhase.Playing || left > Parameters.TIME_DISPLAY_TRESHOLD ? Color.white
+			timeText.SetColor(game.phase != ActualGame.GamePhase.Playing || !limited || left > Parameters.TIME_DISPLAY_TRESHOLD ? Color.white
 				: left > Parameters.TIME_DISPLAY_TRESHOLD_RED ? new Color(1, 0.5f, 0) : Color.red);
 		}
 	}

@@ -98,6 +98,7 @@ public class ModesTests
 		Stomp(bot, game.playerLeft);
 		ConnectionTests.Run(Player.RESPAWN_DELAY + 0.1f);
 		Assert.False(game.playerLeft.rabbit || game.playerLeft.isInGame);
+		Assert.Matches("^0:0[2-4]$", game.hud.timeText.Text); // The time survived
 		Assert.Equal(Phase.Playing, game.phase);
 		Stomp(bot, game.playerRight);
 		Assert.Equal(Phase.LastPlayerAction, game.phase);
