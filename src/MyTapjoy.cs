@@ -48,6 +48,12 @@ public class MyTapjoy : MonoBehaviour
 
         initialized = true;
         TapjoyPlugin.tapPointsReceived += tapPointsReceived;
+        TapjoyPlugin.receiveTapPointsFailed += receiveTapPointsFailed;
+        TapjoyPlugin.tapPointsSpent += tapPointsSpent;
+        TapjoyPlugin.spendTapPointsFailed += spendTapPointsFailed;
+        TapjoyPlugin.availableItemsReceived += availableItemsReceived;
+        TapjoyPlugin.getAvailableItemsFailed += getAvailableItemsFailed;
+        TapjoyPlugin.virtualGoodDownloaded += virtualGoodDownloaded;
         TapjoyPlugin.virtualGoodPurchased += virtualGoodPurchased;
     }
 

@@ -7,8 +7,10 @@ public static class TapjoyPlugin
 {
 	public static int points;
 	public static bool bannerShown, offersShown;
-	public static Action<int> tapPointsReceived;
-	public static Action virtualGoodPurchased;
+	// The game's callbacks; this stand-in answers only through tapPointsReceived (and a test's own
+	// call may raise the others).
+	public static Action<int> tapPointsReceived, tapPointsSpent, availableItemsReceived;
+	public static Action receiveTapPointsFailed, spendTapPointsFailed, getAvailableItemsFailed, virtualGoodDownloaded, virtualGoodPurchased;
 
 	/// <summary>
 	/// Asks for the user's points; they are answered through tapPointsReceived.
