@@ -26,15 +26,9 @@ public static class Program
 			switch (args[i])
 			{
 				case "--pref":
-					string[] pair = args[++i].Split('=', 2);
-					int number;
-					if (int.TryParse(pair[1], out number))
+					if (!SetPref(args[++i]))
 					{
-						PlayerPrefs.SetInt(pair[0], number);
-					}
-					else
-					{
-						PlayerPrefs.SetString(pair[0], pair[1]);
+						return 2;
 					}
 					break;
 				case "--seconds":
@@ -100,7 +94,7 @@ public static class Program
 		// A client stops when it is back at the menu (or failed to join), a host after the
 		// scoreboard; a game still on is then quit from the pause menu, the host's with its clients.
 		Run(() => Time.time < seconds && !report.Print() && (join == null && !joinList || connection.game != null || connection.connectingMessage.active), fast, clock);
-		if (connection.game != null && connection.game.IsInitialized())
+		if (connection?.game != null && connection.game.IsInitialized())
 		{
 			connection.game.pauseMenu.Quit();
 			Run(() => !report.Print(), fast, clock);
@@ -124,6 +118,30 @@ public static class Program
 				}
 			}
 		}
+	}
+
+	/// <summary>
+	/// Saves a setting "KEY=VALUE" (numbers as ints). The full version's key is refused: only an
+	/// upgrade saves it.
+	/// </summary>
+	public static bool SetPref(string setting)
+	{
+		string[] pair = setting.Split('=', 2);
+		int number;
+		if (pair[0] == GOpt.UPGRADED)
+		{
+			Console.Error.WriteLine("Setting " + pair[0] + " refused: only an upgrade saves it");
+			return false;
+		}
+		if (int.TryParse(pair[1], out number))
+		{
+			PlayerPrefs.SetInt(pair[0], number);
+		}
+		else
+		{
+			PlayerPrefs.SetString(pair[0], pair[1]);
+		}
+		return true;
 	}
 
 	/// <summary>

@@ -24,7 +24,9 @@ public abstract class GameRules
 		this.game = game;
 	}
 
-	public virtual void LoadGame() { }
+	public virtual void LoadGame()
+	{
+	}
 
 	/// <summary>
 	/// Reads the time limit (minutes), bot count and bot level: a custom game from its keys, a
@@ -98,7 +100,9 @@ public abstract class GameRules
 		waitingEnd = Time.time + WAITING_TIME;
 	}
 
-	public virtual void OnWaitingUpdate() { }
+	public virtual void OnWaitingUpdate()
+	{
+	}
 
 	public virtual void OnWaitingOver()
 	{
@@ -113,8 +117,13 @@ public abstract class GameRules
 		return Time.time > waitingEnd;
 	}
 
-	public virtual void OnWarmupStart() { }
-	public virtual void OnWarmupUpdate() { }
+	public virtual void OnWarmupStart()
+	{
+	}
+
+	public virtual void OnWarmupUpdate()
+	{
+	}
 
 	public virtual void OnWarmupOver()
 	{
@@ -132,7 +141,9 @@ public abstract class GameRules
 		Play(game.audioStartGame);
 	}
 
-	public virtual void OnPlayUpdate() { }
+	public virtual void OnPlayUpdate()
+	{
+	}
 
 	public virtual void OnPlayOver()
 	{
@@ -144,8 +155,13 @@ public abstract class GameRules
 		return GetTimeLeft() <= 0;
 	}
 
-	public virtual void OnLastActionStart() { }
-	public virtual void OnLastActionUpdate() { }
+	public virtual void OnLastActionStart()
+	{
+	}
+
+	public virtual void OnLastActionUpdate()
+	{
+	}
 
 	/// <summary>
 	/// The game is over: totals, the winner's win, the local players' totals to the leaderboards, the
@@ -207,7 +223,9 @@ public abstract class GameRules
 	/// <summary>
 	/// Called on the server when killer's rabbit has stomped victim's, after kills and deaths count.
 	/// </summary>
-	public virtual void OnKill(Player killer, Player victim) { }
+	public virtual void OnKill(Player killer, Player victim)
+	{
+	}
 
 	public float GetTimeLeft()
 	{

@@ -81,6 +81,7 @@ public class Survival : GameRules
 		int n = game.playerAICount++ % game.colorSurvival.Count;
 		PlayerAI ai = AddAIPlayer(n);
 		ai.UIColor = game.colorSurvival[n];
+		ai.Reset(); // In the game, so it comes back when killed
 		return ai;
 	}
 }

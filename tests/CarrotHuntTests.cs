@@ -21,16 +21,9 @@ public class CarrotHuntTests
 		Application.platform = platform;
 		PlayerPrefs.SetString("GAME_MODE", "GAME_MODE_CUSTOM");
 		PlayerPrefs.SetString("CUSTOM_GAME_MODE", "GAME_MODE_CARROTHUNT");
-		foreach (string[] pair in prefs.Select(p => p.Split('=')))
+		foreach (string pref in prefs)
 		{
-			if (int.TryParse(pair[1], out int number))
-			{
-				PlayerPrefs.SetInt(pair[0], number);
-			}
-			else
-			{
-				PlayerPrefs.SetString(pair[0], pair[1]);
-			}
+			Program.SetPref(pref);
 		}
 		connection.CreateGameAsServer();
 		ConnectionTests.Run(0.2f);
@@ -153,6 +146,9 @@ public class CarrotHuntTests
 		Assert.True(game.isInPause);
 		Assert.InRange(game.rules.GetTimeLeft(), left - 0.01f, left + 0.01f);
 		Assert.Equal(pos, bot.pos);
+		game.pauseMenu.ToggleScore();
+		ConnectionTests.Run(0.1f);
+		Assert.True(game.scoreBoard.scoreBoardIsShown);
 		Input.keysDown.Add(KeyCode.Escape);
 		ConnectionTests.Run(1);
 		Assert.False(game.isInPause);

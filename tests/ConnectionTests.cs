@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +21,15 @@ public class ConnectionTests
 		{
 			Engine.Step(Program.FRAME);
 		}
+	}
+
+	[Theory]
+	[InlineData(0, "--menu")]
+	[InlineData(0, "--version-check")]
+	[InlineData(2, "--pref", "UPGRADED=1")]
+	public void TheStartRunsForTheSecondsGivenAndRefusesTheUpgradedKey(int exitCode, params string[] args)
+	{
+		Assert.Equal(exitCode, Program.Main(args.Concat(new[] { "--seconds", "0.5" }).ToArray()));
 	}
 
 	[Fact]

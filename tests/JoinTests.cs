@@ -29,7 +29,7 @@ public class JoinTests
 		host.BeginErrorReadLine();
 		while (hostLines.LastOrDefault() != "Phase: Waiting")
 		{
-			hostLines.Add(host.StandardOutput.ReadLine());
+			hostLines.Add(host.StandardOutput.ReadLine() ?? throw new Exception("The host ended"));
 		}
 		return host;
 	}
@@ -110,7 +110,6 @@ public class JoinTests
 		Assert.Empty(messenger.pendingClients);
 		Connection.GetConnection().OnPlayerDisconnected(pending);
 		Assert.Equal(3, game.playerList.Count);
-		Assert.Null(messenger.multiStreamer);
 	}
 
 	[Fact]

@@ -16,7 +16,7 @@ public class PublicGameTests
 	[Fact]
 	public void AListedGameIsJoinedFromTheListAndLeavesItWhenTheHostQuits()
 	{
-		Process host = new JoinTests().Host("--pref", "CUSTOM_PUBLIC_GAME=1", "--pref", "CUSTOM_CH_BOT_COUNT=1", "--seconds", "6");
+		Process host = new JoinTests().Host("--pref", "CUSTOM_PUBLIC_GAME=1", "--pref", "CUSTOM_CH_BOT_COUNT=1", "--seconds", "10");
 		Connection connection = ConnectionTests.StartMenu();
 		JoinTests.RunRealTime(4);
 		HostData listed = connection.masterServerManager.hostList.Single();

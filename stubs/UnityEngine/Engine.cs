@@ -75,7 +75,6 @@ namespace UnityEngine
 		{
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
-			Time.frameCount++;
 			Network.Poll();
 			List<Behaviour> live = new List<Behaviour>();
 			foreach (GameObject go in objects.ToArray())
@@ -285,7 +284,6 @@ namespace UnityEngine
 			pendingLevel = null;
 			Time.time = 0;
 			Time.deltaTime = 0;
-			Time.frameCount = 0;
 			PlayerPrefs.DeleteAll();
 			Input.Reset();
 			Screen.Reset();
@@ -325,7 +323,6 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static int frameCount { get; internal set; }
 	}
 
 	public static class Application

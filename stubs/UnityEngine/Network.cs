@@ -167,10 +167,6 @@ namespace UnityEngine
 		public static bool isClient { get; private set; }
 		public static NetworkPlayer player { get; private set; }
 
-		public static NetworkPlayer[] connections
-		{
-			get { return peers.Select(p => p.player).ToArray(); }
-		}
 
 		public static double time
 		{

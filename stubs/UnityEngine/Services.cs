@@ -1,6 +1,6 @@
 // Engine stand-in: input, screen, saved settings, the log, sound, animation, cameras and web
 // requests, as far as the game's scripts call them. Input and the screen are set by the start and
-// by tests; sound and animation only record what they were asked.
+// by tests; a sound records that it was played, and animations show nothing.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -32,7 +32,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
@@ -142,11 +141,9 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
 		public bool isPlaying;
 
 		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
 	}
 
 	public enum WrapMode
@@ -166,8 +163,6 @@ namespace UnityEngine
 	public class Animation : Behaviour
 	{
 		private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-		public string playing;
-		public string queued;
 
 		public AnimationState this[string name]
 		{
@@ -181,8 +176,8 @@ namespace UnityEngine
 			}
 		}
 
-		public void CrossFade(string name) { playing = name; }
-		public void CrossFadeQueued(string name) { queued = name; }
+		public void CrossFade(string name) { }
+		public void CrossFadeQueued(string name) { }
 	}
 
 	public class Camera : Behaviour
