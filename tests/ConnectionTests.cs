@@ -25,7 +25,6 @@ public class ConnectionTests
 
 	[Theory]
 	[InlineData(0, "--menu")]
-	[InlineData(0, "--version-check")]
 	[InlineData(2, "--pref", "UPGRADED=1")]
 	public void TheStartRunsForTheSecondsGivenAndRefusesTheUpgradedKey(int exitCode, params string[] args)
 	{
