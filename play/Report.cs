@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Prints what the level shows: its players (and those who join or leave), each phase change,
-/// each carrot taken and kill, at the scoreboard the ranking, the winner (in Survival the time
+/// each carrot taken, kill and teleport, at the scoreboard the ranking, the winner (in Survival the time
 /// survived) and what the OpenFeint stand-in received, and the return to the menu.
 /// </summary>
 public class Report
@@ -13,6 +13,7 @@ public class Report
 	private ActualGame.GamePhase? phase;
 	private Dictionary<Player, int> carrots = new Dictionary<Player, int>();
 	private Dictionary<Player, int> kills = new Dictionary<Player, int>();
+	private Dictionary<Rabbit, Vector2> rabbits = new Dictionary<Rabbit, Vector2>();
 
 	/// <summary>
 	/// Prints what changed since the last frame; true once a host's scoreboard is printed, or once
@@ -60,6 +61,15 @@ public class Report
 				Console.WriteLine("Kill by " + p.name + " (" + p.kills + ") at " + Time.time.ToString("0.0") + " s");
 			}
 			kills[p] = p.kills;
+			Vector2 was;
+			if (p.rabbit && rabbits.TryGetValue(p.rabbit, out was) && (p.rabbit.pos - was).magnitude > 5)
+			{
+				Console.WriteLine("Teleport: " + p.name + " " + was + " -> " + p.rabbit.pos);
+			}
+			if (p.rabbit)
+			{
+				rabbits[p.rabbit] = p.rabbit.pos;
+			}
 		}
 		if (changed && phase == ActualGame.GamePhase.ScoreBoard)
 		{
