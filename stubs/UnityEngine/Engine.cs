@@ -29,7 +29,7 @@ namespace UnityEngine
 		/// </summary>
 		public static T Prefab<T>(T obj) where T : Object
 		{
-			GameObject go = obj as GameObject ?? (obj as Component).gameObject;
+			GameObject go = Object.Of(obj);
 			MarkPrefab(go);
 			prefabs[go.name] = go;
 			return obj;

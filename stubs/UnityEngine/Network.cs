@@ -232,8 +232,8 @@ namespace UnityEngine
 		public static Object Instantiate(Object prefab, Vector3 position, Quaternion rotation, int group)
 		{
 			Object clone = Object.Instantiate(prefab, position, rotation);
-			List<NetworkView> views = Spawn(Of(clone), Info(null), () => ++lastId);
-			Post(Make, -1, true, views.FirstOrDefault()?.viewID ?? default, views.Select(v => (object)v.viewID.id).Prepend(position).Prepend(Of(prefab).name).ToArray());
+			List<NetworkView> views = Spawn(Object.Of(clone), Info(null), () => ++lastId);
+			Post(Make, -1, true, views.FirstOrDefault()?.viewID ?? default, views.Select(v => (object)v.viewID.id).Prepend(position).Prepend(Object.Of(prefab).name).ToArray());
 			return clone;
 		}
 
@@ -454,8 +454,6 @@ namespace UnityEngine
 				Engine.Send(info.networkView.observed, "OnSerializeNetworkView", new BitStream((byte[])values[0]), info);
 			}
 		}
-
-		private static GameObject Of(Object o) { return o as GameObject ?? ((Component)o).gameObject; }
 
 		private static NetworkMessageInfo Info(NetworkView view) { return new NetworkMessageInfo { sender = player, timestamp = time, networkView = view }; }
 

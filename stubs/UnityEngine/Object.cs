@@ -55,9 +55,17 @@ namespace UnityEngine
 			return name + " (" + GetType().Name + ")";
 		}
 
+		/// <summary>
+		/// The object itself, or the GameObject of a component.
+		/// </summary>
+		internal static GameObject Of(Object o)
+		{
+			return o as GameObject ?? ((Component)o).gameObject;
+		}
+
 		public static Object Instantiate(Object original)
 		{
-			GameObject source = original as GameObject ?? ((Component)original).gameObject;
+			GameObject source = Of(original);
 			return Instantiate(original, source.transform.position, Quaternion.identity);
 		}
 
@@ -67,7 +75,7 @@ namespace UnityEngine
 		/// </summary>
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			GameObject source = original as GameObject ?? ((Component)original).gameObject;
+			GameObject source = Of(original);
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject copy = CloneTree(source, null, map);
 			foreach (KeyValuePair<object, object> pair in map)
@@ -168,7 +176,7 @@ namespace UnityEngine
 
 		public static void DontDestroyOnLoad(Object obj)
 		{
-			GameObject go = obj as GameObject ?? ((Component)obj).gameObject;
+			GameObject go = Of(obj);
 			go.transform.root.gameObject.keptOnLoad = true;
 		}
 	}
