@@ -325,6 +325,7 @@ public class CellEntity : MonoBehaviour
 	public void Update() 
 	{
 		if(!initialized){ // object automatically registered to world if found
+			AutoInitialize();
 			return;
 		}
 		// Collisions run before the transform sync, so position changes made by handlers show the

@@ -198,7 +198,7 @@ public class Connection : MonoBehaviour
 			// names, and any other map ID is logged as "Unknown".
 			Dictionary<string, string> eventData = new Dictionary<string, string>();
 			eventData.Add("Mode", game.gameMode == ActualGame.GameMode.CarrotHunt ? "Carrot Hunt" : (game.gameMode == ActualGame.GameMode.DeathMatch ? "Deathmatch" : "Survival"));
-			eventData.Add("Custom mode", PlayerPrefs.GetString("CUSTOM_GAME_MODE") == "GAME_MODE_CUSTOM" ? "true" : "false");
+			eventData.Add("Custom mode", PlayerPrefs.GetString("GAME_MODE") == "GAME_MODE_CUSTOM" ? "true" : "false");
 			eventData.Add("Map", game.GetMapID() == 1 ? "Spring" : (game.GetMapID() == 2 ? "Summer" : (game.GetMapID() == 3 ? "Fall" : (game.GetMapID() == 4 ? "Winter" : "Unknown")))); 
 			eventData.Add("Player local count", game.playerLocalCount.ToString ());
 			if (game.gameMode == ActualGame.GameMode.CarrotHunt || game.gameMode == ActualGame.GameMode.DeathMatch) {
@@ -501,6 +501,7 @@ public class Connection : MonoBehaviour
 	/// <param name="ev">Ev.</param>
 	public void OnMasterServerEvent (MasterServerEvent ev)
 	{
+		FlurryAgent.LogError("Master server event : " + ev);
 	}
 
 	/// <summary>

@@ -10,6 +10,15 @@ public class StartMenu : GameIF
 	public void Start()
 	{
 		Connection.GetConnection().menuOverlayIsBlack = false;
+		// The guest and local counts take Parameters' defaults until the player saves others
+		if (!PlayerPrefs.HasKey(GOpt.CUSTOM_GUEST_COUNT))
+		{
+			PlayerPrefs.SetInt(GOpt.CUSTOM_GUEST_COUNT, Parameters.DEFAULT_GUEST_COUNT);
+		}
+		if (!PlayerPrefs.HasKey(GOpt.CUSTOM_LOCAL_COUNT))
+		{
+			PlayerPrefs.SetInt(GOpt.CUSTOM_LOCAL_COUNT, Parameters.DEFAULT_LOCAL_COUNT);
+		}
 	}
 
 	public void Update()

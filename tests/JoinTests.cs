@@ -98,6 +98,21 @@ public class JoinTests
 	}
 
 	[Fact]
+	public void TheMenuGivesTheGuestLimitItsDefaultAndKeepsASavedLocalCount()
+	{
+		ActualGame game = CarrotHuntTests.Play("CUSTOM_LOCAL_COUNT=2", "CUSTOM_CH_BOT_COUNT=0");
+		TcpClient[] clients = new TcpClient[Parameters.DEFAULT_GUEST_COUNT + 1];
+		for (int i = 0; i < clients.Length; i++)
+		{
+			clients[i] = new TcpClient("127.0.0.1", 25001);
+		}
+		RunRealTime(0.3f);
+		Assert.Equal(Parameters.DEFAULT_GUEST_COUNT, Messenger.GetMessenger().pendingClients.Count); // The last one refused
+		Assert.Equal(2, game.playerLocalCount);
+		Array.ForEach(clients, c => c.Close());
+	}
+
+	[Fact]
 	public void APendingClientLeavingAndAnUnknownNetworkPlayerLeaveThePlayersAsTheyAre()
 	{
 		ActualGame game = CarrotHuntTests.Play("CUSTOM_GUEST_COUNT=1");
