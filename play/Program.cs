@@ -6,8 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// The start: does the engine's part (builds each scene in code, runs frames at 50 a second) and
-/// what the player's presses at the menu do: it presses play, unless --menu. It prints what the
-/// screen shows and stops after the scoreboard.
+/// what the player's presses at the menu do: it presses play, unless --menu, and what --press gives.
+/// It prints what the screen shows and stops after the scoreboard once no press is left.
 /// </summary>
 public static class Program
 {
@@ -59,6 +59,12 @@ public static class Program
 				case "--join-list":
 					joinList = true;
 					break;
+				case "--press":
+					if (!Press.Add(args[++i]))
+					{
+						return 2;
+					}
+					break;
 				default:
 					Console.Error.WriteLine("Unknown option " + args[i]);
 					return 2;
@@ -91,13 +97,14 @@ public static class Program
 				connection.ConnectToHost(list[0]);
 			}
 		}
-		// A client stops when it is back at the menu (or failed to join), a host after the
-		// scoreboard; a game still on is then quit from the pause menu, the host's with its clients.
-		Run(() => Time.time < seconds && !report.Print() && (join == null && !joinList || connection.game != null || connection.connectingMessage.active), fast, clock);
+		// A client stops when it is back at the menu (or failed to join), a host at the scoreboard,
+		// once no press is left; a game still on is then quit from the pause menu, the host's with
+		// its clients.
+		Run(() => Time.time < seconds && !(report.Print() && Press.pending.Count == 0) && (join == null && !joinList || connection.game != null || connection.connectingMessage.active), fast, clock);
 		if (connection?.game != null && connection.game.IsInitialized())
 		{
 			connection.game.pauseMenu.Quit();
-			Run(() => !report.Print(), fast, clock);
+			Run(() => !report.Print() || connection.game != null, fast, clock);
 		}
 		Engine.Step(FRAME); // The menu's first frame: Connection has left the level
 		Engine.Broadcast("OnApplicationQuit"); // As the engine does on quitting
@@ -108,6 +115,7 @@ public static class Program
 	{
 		while (running())
 		{
+			Press.Due();
 			Engine.Step(FRAME);
 			if (!fast)
 			{

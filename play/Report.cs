@@ -6,7 +6,9 @@ using UnityEngine;
 /// <summary>
 /// Prints what the level shows: its players (and those who join or leave), each phase change,
 /// each carrot taken, kill and teleport, at the scoreboard the ranking, the winner (in Survival the time
-/// survived) and what the OpenFeint stand-in received, and the return to the menu.
+/// survived) and what the OpenFeint stand-in received, and the return to the menu; the help pages
+/// shown (also at a launch), the pause menu's buttons shown or hidden with the time, the score shown
+/// on pause, and music and FX turned on or off.
 /// </summary>
 public class Report
 {
@@ -14,22 +16,40 @@ public class Report
 	private Dictionary<Player, int> carrots = new Dictionary<Player, int>();
 	private Dictionary<Player, int> kills = new Dictionary<Player, int>();
 	private Dictionary<Rabbit, Vector2> rabbits = new Dictionary<Rabbit, Vector2>();
+	private string help = "";
+	private bool? buttons, scoreOnPause, music, fx;
+	private bool backAtMenu;
 
 	/// <summary>
-	/// Prints what changed since the last frame; true once a host's scoreboard is printed, or once
-	/// the game has gone back to the menu.
+	/// Prints what changed since the last frame; true while a host's scoreboard shows, and once the
+	/// game has gone back to the menu.
 	/// </summary>
 	public bool Print()
 	{
-		ActualGame game = Connection.GetConnection()?.game;
+		Connection connection = Connection.GetConnection();
+		string shown = connection == null ? "" : string.Join(", ", new[] { connection.helpPage_CarrotHunt, connection.helpPage_Deathmatch, connection.helpPage_Survival, connection.helpPage_Teleport }.Where(page => page.active).Select(page => page.name));
+		if (shown != help)
+		{
+			help = shown;
+			Console.WriteLine(shown == "" ? "Help hidden" : "Help shown: " + shown);
+		}
+		ActualGame game = connection?.game;
 		if (game == null || !game.IsInitialized())
 		{
 			if (phase != null && game == null)
 			{
 				Console.WriteLine("Back at the menu");
-				return true;
+				(phase, backAtMenu) = (null, true);
 			}
-			return false;
+			return backAtMenu;
+		}
+		Changed(ref buttons, game.pauseMenu.buttons.active, "Pause menu: buttons " + (game.pauseMenu.buttons.active ? "shown" : "hidden") + ", time " + game.hud.timeText.Text);
+		Changed(ref music, game.musicOn, "Music " + (game.musicOn ? "on" : "off"));
+		Changed(ref fx, game.FXSoundOn, "FX " + (game.FXSoundOn ? "on" : "off"));
+		bool score = game.pauseMenu.showingScoreOnPause && game.scoreBoard.scoreBoardIsShown;
+		if (Changed(ref scoreOnPause, score, score ? "Score shown on pause:" : "Score hidden") && score)
+		{
+			game.scoreBoard.lines.ForEach(Console.WriteLine);
 		}
 		foreach (Player p in game.playerList.Where(p => !carrots.ContainsKey(p)))
 		{
@@ -45,6 +65,10 @@ public class Report
 		if (changed)
 		{
 			phase = game.phase;
+			if (phase == ActualGame.GamePhase.Warmup)
+			{
+				game.playerList.ForEach(p => (carrots[p], kills[p]) = (0, 0)); // A new game
+			}
 			Console.WriteLine("Phase: " + phase + (phase == ActualGame.GamePhase.Playing && game.rules.timeLimit > 0 ? " (" + game.rules.GetTimeLimitInMinutes() + " min)" : ""));
 		}
 		foreach (Player p in game.playerList)
@@ -82,8 +106,21 @@ public class Report
 			{
 				Console.WriteLine("OpenFeint: achievements [" + string.Join(", ", OpenFeintPlugin.achievements) + "], scores [" + string.Join(", ", OpenFeintPlugin.scores.Select(s => "leaderboard " + s.Key + ": " + s.Value)) + "]");
 			}
-			return game.isServer;
 		}
-		return false;
+		return game.isServer && phase == ActualGame.GamePhase.ScoreBoard;
+	}
+
+	/// <summary>
+	/// Prints the line when the value changed since it was first seen; true then.
+	/// </summary>
+	private static bool Changed(ref bool? was, bool now, string line)
+	{
+		bool changed = was != null && was != now;
+		if (changed)
+		{
+			Console.WriteLine(line);
+		}
+		was = now;
+		return changed;
 	}
 }

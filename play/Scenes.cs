@@ -25,7 +25,8 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The start menu: the "Connection" object, kept between levels with its messages, help pages
-	/// and services, and the "StartMenu" object.
+	/// and services (their buttons' scripts: MyTapjoy, MyInAppPurchase, OpenFeintIF), and the
+/// "StartMenu" object.
 	/// </summary>
 	public static void StartMenu()
 	{
@@ -46,6 +47,7 @@ public static partial class Scenes
 		connection.masterServerManager = root.AddComponent<MasterServerManager>();
 		root.AddComponent<MyTapjoy>().ourOwnAd = Child(root, "OurOwnAd", false);
 		root.AddComponent<MyInAppPurchase>();
+		root.AddComponent<OpenFeintIF>();
 		root.AddComponent<ConnectionTester>();
 
 		GameObject messenger = new GameObject("Messenger");

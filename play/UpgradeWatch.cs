@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The start's part for the version check and the upgrade: loads the first level (the version check
 /// with --version-check, else the menu), presses the menu's upgrade button with --upgrade-screen, and
-/// prints what the check, the ads and the upgrade screen show whenever it changes.
+/// prints what the check, the ads, the upgrade screen and the leaderboards' dashboard show whenever
+/// it changes.
 /// </summary>
 public class UpgradeWatch : MonoBehaviour
 {
@@ -42,6 +43,10 @@ public class UpgradeWatch : MonoBehaviour
 		if (TapjoyPlugin.offersShown)
 		{
 			now.Add("TapjoyOffers");
+		}
+		if (OpenFeintPlugin.dashboardOpened)
+		{
+			now.Add("OpenFeintDashboard");
 		}
 		string line = string.Join(", ", now);
 		if (line != shown)

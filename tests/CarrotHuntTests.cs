@@ -17,8 +17,7 @@ public class CarrotHuntTests
 
 	internal static ActualGame Play(RuntimePlatform platform, params string[] prefs)
 	{
-		Connection connection = ConnectionTests.StartMenu();
-		Application.platform = platform;
+		Connection connection = ConnectionTests.StartMenu(platform);
 		PlayerPrefs.SetString("GAME_MODE", "GAME_MODE_CUSTOM");
 		PlayerPrefs.SetString("CUSTOM_GAME_MODE", "GAME_MODE_CARROTHUNT");
 		foreach (string pref in prefs)

@@ -7,9 +7,13 @@ using Xunit;
 
 public class ConnectionTests
 {
-	public static Connection StartMenu()
+	/// <summary>
+	/// The menu, loaded as the start loads it on the platform given.
+	/// </summary>
+	public static Connection StartMenu(RuntimePlatform platform = RuntimePlatform.LinuxEditor)
 	{
 		Engine.Reset();
+		Application.platform = platform;
 		Scenes.Register();
 		Engine.Load("StartMenu");
 		return Connection.GetConnection();

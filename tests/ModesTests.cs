@@ -120,8 +120,7 @@ public class ModesTests
 	[Fact]
 	public void LeaderboardNamesGiveTheirIdsAndAnUnknownNameIsSubmittedNowhere()
 	{
-		ConnectionTests.StartMenu();
-		Application.platform = RuntimePlatform.IPhonePlayer;
+		ConnectionTests.StartMenu(RuntimePlatform.IPhonePlayer);
 		Assert.Equal(new long[] { 773376, 773406, 773386, 773396, 773366, -1 }, new[] { "LDB_SURVIVAL_RECORD", "LDB_KILLS", "LDB_DM_WON", "LDB_CH_WON", "LDB_CARROTS", "LDB_OTHER" }.Select(OpenFeintIF.GetLeaderboardId));
 		OpenFeintIF.SetHighScore("LDB_OTHER", 5);
 		OpenFeintIF.SetHighScore("LDB_KILLS", 7);

@@ -66,8 +66,7 @@ public class PublicGameTests
 	[Fact]
 	public void NoTestRunsOnAndroidNorWhileAGameRunsUnpaused()
 	{
-		ConnectionTests.StartMenu();
-		Application.platform = RuntimePlatform.Android;
+		ConnectionTests.StartMenu(RuntimePlatform.Android);
 		ConnectionTests.Run(2);
 		Assert.False(ConnectionTester.ready);
 		ActualGame game = CarrotHuntTests.Play();
