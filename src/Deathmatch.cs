@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -38,7 +37,18 @@ public class Deathmatch : GameRules
 
 	public override bool IsPlayOver()
 	{
-		return base.IsPlayOver() || game.playerList.Any(p => p.deathmatchPoints >= killLimit);
+		if (base.IsPlayOver())
+		{
+			return true;
+		}
+		foreach (Player p in game.playerList)
+		{
+			if (p.deathmatchPoints >= killLimit)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	public override int GetScore(Player player)

@@ -27,33 +27,55 @@ public class GameCameraScript : MonoBehaviour
 		float mapBorderX_tracking, float mapBorderUp_tracking, float mapBorderDown_tracking,
 		float rabbitBorderX, float rabbitBorderUp, float rabbitBorderDown)
 	{
-		(this.trackSpeedH, this.trackSpeedV, this.trackSpeedDezoom, this.trackSpeedZoom, this.minZ, this.maxZ) = (trackSpeedH, trackSpeedV, trackSpeedDezoom, trackSpeedZoom, minZ, maxZ);
-		(this.mapBorderX_overview, this.mapBorderUp_overview, this.mapBorderDown_overview) = (mapBorderX_overview, mapBorderUp_overview, mapBorderDown_overview);
-		(this.mapBorderX_tracking, this.mapBorderUp_tracking, this.mapBorderDown_tracking) = (mapBorderX_tracking, mapBorderUp_tracking, mapBorderDown_tracking);
-		(this.rabbitBorderX, this.rabbitBorderUp, this.rabbitBorderDown) = (rabbitBorderX, rabbitBorderUp, rabbitBorderDown);
+		this.trackSpeedH = trackSpeedH;
+		this.trackSpeedV = trackSpeedV;
+		this.trackSpeedDezoom = trackSpeedDezoom;
+		this.trackSpeedZoom = trackSpeedZoom;
+		this.minZ = minZ;
+		this.maxZ = maxZ;
+		this.mapBorderX_overview = mapBorderX_overview;
+		this.mapBorderUp_overview = mapBorderUp_overview;
+		this.mapBorderDown_overview = mapBorderDown_overview;
+		this.mapBorderX_tracking = mapBorderX_tracking;
+		this.mapBorderUp_tracking = mapBorderUp_tracking;
+		this.mapBorderDown_tracking = mapBorderDown_tracking;
+		this.rabbitBorderX = rabbitBorderX;
+		this.rabbitBorderUp = rabbitBorderUp;
+		this.rabbitBorderDown = rabbitBorderDown;
 	}
 
 	private void Update()
 	{
 		CellWorld world = game.world;
 		float aspect = (float)Screen.width / Screen.height;
-		float l = float.MaxValue, r = float.MinValue, d = float.MaxValue, u = float.MinValue;
+		float l = float.MaxValue;
+		float r = float.MinValue;
+		float d = float.MaxValue;
+		float u = float.MinValue;
 		foreach (Player p in game.playerList)
 		{
 			if (p.local && p.rabbit)
 			{
-				(l, r) = (Mathf.Min(l, p.rabbit.posl), Mathf.Max(r, p.rabbit.posr));
-				(d, u) = (Mathf.Min(d, p.rabbit.posd), Mathf.Max(u, p.rabbit.posu));
+				l = Mathf.Min(l, p.rabbit.posl);
+				r = Mathf.Max(r, p.rabbit.posr);
+				d = Mathf.Min(d, p.rabbit.posd);
+				u = Mathf.Max(u, p.rabbit.posu);
 			}
 		}
 		bool tracking = l <= r;
 		float bx = tracking ? mapBorderX_tracking : mapBorderX_overview;
 		float bu = tracking ? mapBorderUp_tracking : mapBorderUp_overview;
 		float bd = tracking ? mapBorderDown_tracking : mapBorderDown_overview;
-		float mapL = -bx, mapR = world.cellX * world.cellSize + bx, mapD = -bd, mapU = world.cellY * world.cellSize + bu;
+		float mapL = -bx;
+		float mapR = world.cellX * world.cellSize + bx;
+		float mapD = -bd;
+		float mapU = world.cellY * world.cellSize + bu;
 		if (!tracking)
 		{
-			(l, r, d, u) = (mapL, mapR, mapD, mapU);
+			l = mapL;
+			r = mapR;
+			d = mapD;
+			u = mapU;
 		}
 		// The distance that shows the box, the rabbits taking only the screen's middle part.
 		float halfW = (r - l) / 2 / (tracking ? 1 - 2 * rabbitBorderX : 1);

@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -24,9 +23,7 @@ public abstract class GameRules
 		this.game = game;
 	}
 
-	public virtual void LoadGame()
-	{
-	}
+	public abstract void LoadGame();
 
 	/// <summary>
 	/// Reads the time limit (minutes), bot count and bot level: a custom game from its keys, a
@@ -180,13 +177,16 @@ public abstract class GameRules
 		{
 			winner.totalGamesWon++;
 		}
-		foreach (Player p in game.playerList.Where(p => p.local))
+		foreach (Player p in game.playerList)
 		{
-			OpenFeintIF.SetHighScore("LDB_KILLS", p.totalNumberOfKills);
-			OpenFeintIF.SetHighScore("LDB_CARROTS", p.totalCarrotsTaken);
-			if (!(this is Survival))
+			if (p.local)
 			{
-				OpenFeintIF.SetHighScore(this is Deathmatch ? "LDB_DM_WON" : "LDB_CH_WON", p.totalGamesWon);
+				OpenFeintIF.SetHighScore("LDB_KILLS", p.totalNumberOfKills);
+				OpenFeintIF.SetHighScore("LDB_CARROTS", p.totalCarrotsTaken);
+				if (!(this is Survival))
+				{
+					OpenFeintIF.SetHighScore(this is Deathmatch ? "LDB_DM_WON" : "LDB_CH_WON", p.totalGamesWon);
+				}
 			}
 		}
 		Play(winner && winner.local ? game.audioWinGame : game.audioLoseGame);
@@ -208,8 +208,28 @@ public abstract class GameRules
 	/// </summary>
 	public virtual Player GetWinner()
 	{
-		Player[] ranking = game.playerList.OrderByDescending(GetScore).ToArray();
-		return ranking.Length > 0 && (ranking.Length == 1 || GetScore(ranking[0]) > GetScore(ranking[1])) ? ranking[0] : null;
+		Player winner = null;
+		int best = 0;
+		bool shared = false;
+		foreach (Player p in game.playerList)
+		{
+			int score = GetScore(p);
+			if (winner == null || score > best)
+			{
+				winner = p;
+				best = score;
+				shared = false;
+			}
+			else if (score == best)
+			{
+				shared = true;
+			}
+		}
+		if (shared)
+		{
+			return null;
+		}
+		return winner;
 	}
 
 	/// <summary>

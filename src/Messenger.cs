@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -136,9 +135,12 @@ public class Messenger : MonoBehaviour
 		{
 			SendPlayer(info.sender, other);
 		}
-		foreach (Carrot carrot in (rules as CarrotHunt)?.carrotList ?? new List<Carrot>())
+		if (rules is CarrotHunt)
 		{
-			networkView.RPC("ReceiveSpawnCarrot", info.sender, carrot.carrotId, (Vector3)carrot.pos);
+			foreach (Carrot carrot in ((CarrotHunt)rules).carrotList)
+			{
+				networkView.RPC("ReceiveSpawnCarrot", info.sender, carrot.carrotId, (Vector3)carrot.pos);
+			}
 		}
 		game.playerList.Add(player);
 		playerMap[info.sender] = player.playerID;
@@ -158,7 +160,11 @@ public class Messenger : MonoBehaviour
 			Network.Destroy(multiStreamer.gameObject);
 		}
 		multiStreamer = (MultiStreamer)Network.Instantiate(multiStreamerPrefab, Vector3.zero, Quaternion.identity, 0);
-		string playerIDs = string.Join(",", game.playerList.Select(p => p.playerID));
+		string playerIDs = "";
+		foreach (Player p in game.playerList)
+		{
+			playerIDs += (playerIDs == "" ? "" : ",") + p.playerID;
+		}
 		ReceiveMultiStreamer(multiStreamer.networkView.viewID, playerIDs);
 		ToClients("ReceiveMultiStreamer", multiStreamer.networkView.viewID, playerIDs);
 	}
@@ -213,7 +219,13 @@ public class Messenger : MonoBehaviour
 	private void ReceiveMultiStreamer(NetworkViewID view, string playerIDs)
 	{
 		multiStreamer = (MultiStreamer)NetworkView.Find(view).observed;
-		multiStreamer.Initialize(playerIDs.Split(',').Select(int.Parse).ToArray(), Network.isServer, game);
+		string[] ids = playerIDs.Split(',');
+		int[] playerIDList = new int[ids.Length];
+		for (int i = 0; i < ids.Length; i++)
+		{
+			playerIDList[i] = int.Parse(ids[i]);
+		}
+		multiStreamer.Initialize(playerIDList, Network.isServer, game);
 	}
 
 	[RPC]
@@ -246,10 +258,16 @@ public class Messenger : MonoBehaviour
 	[RPC]
 	private void ReceiveCaptureCarrot(int playerID, int carrotID)
 	{
-		Carrot carrot = ((CarrotHunt)game.rules).carrotList.Find(c => c.carrotId == carrotID);
-		if (carrot)
+		foreach (Carrot carrot in ((CarrotHunt)game.rules).carrotList)
 		{
-			carrot.ReceiveCarrotTakenFromServer(playerID);
+			if (carrot.carrotId == carrotID)
+			{
+				if (carrot)
+				{
+					carrot.ReceiveCarrotTakenFromServer(playerID);
+				}
+				break;
+			}
 		}
 	}
 

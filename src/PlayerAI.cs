@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -14,10 +13,10 @@ public class PlayerAI : Player
 
 	// For each cell a rabbit can stand in: the cells it reaches next, walking or falling to either
 	// side, or jumping up to three cells onto a ledge beside it.
-	private static List<(int x, int y, bool jump)>[,] moves;
+	private static List<Move>[,] moves;
 
 	private CellEntity target;
-	private (int x, int y, bool jump) step;
+	private Move step = new Move(0, 0, false);
 	private float goalX;
 	private float lateral;
 	private bool jump;
@@ -28,7 +27,7 @@ public class PlayerAI : Player
 	public static void ResetGrids()
 	{
 		CellWorld w = CellWorld.GetWorld();
-		moves = new List<(int, int, bool)>[w.cellX, w.cellY];
+		moves = new List<Move>[w.cellX, w.cellY];
 		for (int x = 0; x < w.cellX; x++)
 		{
 			for (int y = 0; y < w.cellY; y++)
@@ -37,7 +36,7 @@ public class PlayerAI : Player
 				{
 					continue;
 				}
-				moves[x, y] = new List<(int, int, bool)>();
+				moves[x, y] = new List<Move>();
 				for (int nx = x - 1; nx <= x + 1; nx += 2)
 				{
 					if (w.GetEnv(nx, y) != CellWorld.Env.Ground)
@@ -47,13 +46,13 @@ public class PlayerAI : Player
 						{
 							ny--;
 						}
-						moves[x, y].Add((nx, ny, false));
+						moves[x, y].Add(new Move(nx, ny, false));
 					}
 					for (int k = 1; k <= 3 && w.GetEnv(x, y + k) != CellWorld.Env.Ground; k++)
 					{
 						if (CanStand(w, nx, y + k))
 						{
-							moves[x, y].Add((nx, y + k, true));
+							moves[x, y].Add(new Move(nx, y + k, true));
 						}
 					}
 				}
@@ -85,8 +84,40 @@ public class PlayerAI : Player
 		}
 		if (!target)
 		{
-			List<CellEntity> targets = game.rules is CarrotHunt ? ((CarrotHunt)game.rules).carrotList.ToList<CellEntity>() : world.rabbitList.Where(r => r != rabbit && (r.player.local || !(game.rules is Survival))).ToList<CellEntity>();
-			target = targets.Count == 0 ? null : playerAILevel == 1 ? targets[world.rng.Next(targets.Count)] : targets.OrderBy(t => (t.pos - rabbit.pos).magnitude).First();
+			List<CellEntity> targets = new List<CellEntity>();
+			if (game.rules is CarrotHunt)
+			{
+				foreach (Carrot carrot in ((CarrotHunt)game.rules).carrotList)
+				{
+					targets.Add(carrot);
+				}
+			}
+			else
+			{
+				foreach (Rabbit r in world.rabbitList)
+				{
+					if (r != rabbit && (r.player.local || !(game.rules is Survival)))
+					{
+						targets.Add(r);
+					}
+				}
+			}
+			target = null;
+			if (targets.Count > 0 && playerAILevel == 1)
+			{
+				target = targets[world.rng.Next(targets.Count)];
+			}
+			else
+			{
+				// The nearest one, the first of those as near
+				foreach (CellEntity t in targets)
+				{
+					if (target == null || (t.pos - rabbit.pos).magnitude < (target.pos - rabbit.pos).magnitude)
+					{
+						target = t;
+					}
+				}
+			}
 		}
 		int x = world.Cell(rabbit.posx);
 		int y = world.Cell(rabbit.posd + 0.05f);
@@ -115,31 +146,50 @@ public class PlayerAI : Player
 	/// </summary>
 	private bool Plan(int sx, int sy, int tx, int ty)
 	{
-		(int, int)?[,] from = new (int, int)?[world.cellX, world.cellY];
-		Queue<(int x, int y)> queue = new Queue<(int x, int y)>();
-		from[sx, sy] = (sx, sy);
-		queue.Enqueue((sx, sy));
+		// For each cell reached: the move it was reached from (the start for itself)
+		Move start = new Move(sx, sy, false);
+		Move[,] from = new Move[world.cellX, world.cellY];
+		Queue<Move> queue = new Queue<Move>();
+		from[sx, sy] = start;
+		queue.Enqueue(start);
 		while (queue.Count > 0)
 		{
-			(int x, int y) c = queue.Dequeue();
-			if (c == (tx, ty))
+			Move c = queue.Dequeue();
+			if (c.x == tx && c.y == ty)
 			{
-				while (from[c.x, c.y] != (sx, sy))
+				while (from[c.x, c.y] != start)
 				{
-					c = from[c.x, c.y].Value;
+					c = from[c.x, c.y];
 				}
-				step = c == (sx, sy) ? (sx, sy, false) : moves[sx, sy].First(m => m.x == c.x && m.y == c.y);
+				step = c;
 				return true;
 			}
-			foreach ((int x, int y, bool jump) m in moves[c.x, c.y])
+			foreach (Move m in moves[c.x, c.y])
 			{
 				if (from[m.x, m.y] == null)
 				{
 					from[m.x, m.y] = c;
-					queue.Enqueue((m.x, m.y));
+					queue.Enqueue(m);
 				}
 			}
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// A move to the cell (x, y), jumping or not.
+	/// </summary>
+	private class Move
+	{
+		public int x;
+		public int y;
+		public bool jump;
+
+		public Move(int x, int y, bool jump)
+		{
+			this.x = x;
+			this.y = y;
+			this.jump = jump;
+		}
 	}
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -20,9 +19,23 @@ public class ScoreBoard : MonoBehaviour
 
 	public void RefreshScoreBoard()
 	{
-		lines = game.playerList.OrderByDescending(game.rules.GetScore)
-			.Select((p, i) => (i + 1) + ". " + p.name + ": " + (game.rules is Deathmatch ? p.deathmatchPoints + " points, " : p.carrotsTaken + " carrots, ") + p.kills + " kills, " + p.deaths + " deaths")
-			.ToList();
+		// Each player goes after those with as high a score, so equal scores keep the players' order
+		List<Player> ranking = new List<Player>();
+		foreach (Player p in game.playerList)
+		{
+			int place = 0;
+			while (place < ranking.Count && game.rules.GetScore(ranking[place]) >= game.rules.GetScore(p))
+			{
+				place++;
+			}
+			ranking.Insert(place, p);
+		}
+		lines = new List<string>();
+		for (int i = 0; i < ranking.Count; i++)
+		{
+			Player p = ranking[i];
+			lines.Add((i + 1) + ". " + p.name + ": " + (game.rules is Deathmatch ? p.deathmatchPoints + " points, " : p.carrotsTaken + " carrots, ") + p.kills + " kills, " + p.deaths + " deaths");
+		}
 	}
 
 	private void Update()

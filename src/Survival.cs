@@ -1,4 +1,4 @@
-using System.Linq;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -37,9 +37,22 @@ public class Survival : GameRules
 	/// </summary>
 	public override void StartGame()
 	{
-		foreach (PlayerAI ai in game.playerList.OfType<PlayerAI>().Skip(FIRST_BOTS).ToArray())
+		List<Player> lateBots = new List<Player>();
+		int bots = 0;
+		foreach (Player p in game.playerList)
 		{
-			game.RemoveNetworkPlayer(ai.playerID);
+			if (p is PlayerAI)
+			{
+				bots++;
+				if (bots > FIRST_BOTS)
+				{
+					lateBots.Add(p);
+				}
+			}
+		}
+		foreach (Player p in lateBots)
+		{
+			game.RemoveNetworkPlayer(p.playerID);
 		}
 		game.playerAICount = FIRST_BOTS;
 		base.StartGame();
@@ -55,7 +68,14 @@ public class Survival : GameRules
 
 	public override bool IsPlayOver()
 	{
-		return !game.playerList.Any(p => p.local && p.isInGame);
+		foreach (Player p in game.playerList)
+		{
+			if (p.local && p.isInGame)
+			{
+				return false;
+			}
+		}
+		return true;
 	}
 
 	public override void OnPlayOver()

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -12,7 +11,18 @@ public class Teleporter : CellEntity
 
 	public new void Update()
 	{
-		inside.RemoveWhere(e => !e || !Collides(e));
+		List<CellEntity> left = new List<CellEntity>();
+		foreach (CellEntity e in inside)
+		{
+			if (!e || !Collides(e))
+			{
+				left.Add(e);
+			}
+		}
+		foreach (CellEntity e in left)
+		{
+			inside.Remove(e);
+		}
 		base.Update();
 	}
 
@@ -20,8 +30,15 @@ public class Teleporter : CellEntity
 	{
 		if (collider is Rabbit && inside.Add(collider))
 		{
-			Teleporter[] others = world.teleportList.Where(t => t != this).ToArray();
-			Teleporter exit = others[world.rng.Next(others.Length)];
+			List<Teleporter> others = new List<Teleporter>();
+			foreach (Teleporter t in world.teleportList)
+			{
+				if (t != this)
+				{
+					others.Add(t);
+				}
+			}
+			Teleporter exit = others[world.rng.Next(others.Count)];
 			exit.inside.Add(collider);
 			collider.pos = exit.pos;
 		}

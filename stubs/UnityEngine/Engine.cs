@@ -343,7 +343,6 @@ namespace UnityEngine
 	public enum RuntimePlatform
 	{
 		OSXEditor,
-		OSXPlayer,
 		WindowsPlayer,
 		OSXWebPlayer,
 		WindowsWebPlayer,

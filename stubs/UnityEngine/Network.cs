@@ -46,10 +46,6 @@ namespace UnityEngine
 	public enum RPCMode
 	{
 		Server,
-		Others,
-		OthersBuffered,
-		All,
-		AllBuffered,
 	}
 
 	public enum MasterServerEvent
@@ -121,7 +117,6 @@ namespace UnityEngine
 
 	public class HostData
 	{
-		public string gameType;
 		public string gameName;
 		public string[] ip;
 		public int port;
@@ -136,13 +131,12 @@ namespace UnityEngine
 
 		public void RPC(string name, RPCMode mode, params object[] args)
 		{
-			bool all = mode == RPCMode.All || mode == RPCMode.AllBuffered || mode == RPCMode.Server && Network.isServer;
-			Network.Rpc(this, name, mode == RPCMode.Server ? 0 : -1, mode == RPCMode.OthersBuffered || mode == RPCMode.AllBuffered, all, args);
+			Network.Rpc(this, name, 0, Network.isServer, args);
 		}
 
 		public void RPC(string name, NetworkPlayer target, params object[] args)
 		{
-			Network.Rpc(this, name, target.index, false, target == Network.player, args);
+			Network.Rpc(this, name, target.index, target == Network.player, args);
 		}
 	}
 
@@ -153,6 +147,7 @@ namespace UnityEngine
 		private const byte Welcome = 0, Bye = 1, Call = 2, Make = 3, Kill = 4, State = 5;
 		private static readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
 		private static readonly List<Peer> peers = new List<Peer>();
+		private const float SEND_RATE = 15;
 		private static readonly List<(int sender, NetworkViewID view, byte[] frame)> buffer = new();
 		private static TcpListener listener;
 		private static int maxConnections, nextIndex, lastId;
@@ -162,7 +157,6 @@ namespace UnityEngine
 		// What the connection test (and its NAT test) answers: no tester can be reached from here.
 		// Tests may set them.
 		public static ConnectionTesterStatus connectionTestResult = ConnectionTesterStatus.Error, natTestResult = ConnectionTesterStatus.Error;
-		public static float sendRate = 15;
 		public static bool isServer { get; private set; }
 		public static bool isClient { get; private set; }
 		public static NetworkPlayer player { get; private set; }
@@ -272,7 +266,7 @@ namespace UnityEngine
 			}
 		}
 
-		// At sendRate, what the observed component of each view owned here writes goes from the
+		// At SEND_RATE, what the observed component of each view owned here writes goes from the
 		// server to all clients, or from a client to the server.
 		internal static void SendState()
 		{
@@ -280,7 +274,7 @@ namespace UnityEngine
 			{
 				return;
 			}
-			nextState = time + 1 / sendRate;
+			nextState = time + 1 / SEND_RATE;
 			foreach (NetworkView v in Views().Where(v => v.viewID.owner == player.index && v.viewID.id != 0 && v.observed != null && v.enabled))
 			{
 				BitStream stream = new BitStream();
@@ -296,11 +290,11 @@ namespace UnityEngine
 		{
 			Close();
 			queue.Clear();
-			(connectionTestResult, natTestResult, sendRate, lastId, nextState) = (ConnectionTesterStatus.Error, ConnectionTesterStatus.Error, 15, 0, 0);
+			(connectionTestResult, natTestResult, lastId, nextState) = (ConnectionTesterStatus.Error, ConnectionTesterStatus.Error, 0, 0);
 			MasterServer.hosts = new HostData[0];
 		}
 
-		internal static void Rpc(NetworkView view, string name, int to, bool buffered, bool self, object[] args)
+		internal static void Rpc(NetworkView view, string name, int to, bool self, object[] args)
 		{
 			if (self)
 			{
@@ -308,7 +302,7 @@ namespace UnityEngine
 			}
 			if (to != player.index)
 			{
-				Post(Call, to, buffered, view.viewID, args.Prepend(name).ToArray());
+				Post(Call, to, false, view.viewID, args.Prepend(name).ToArray());
 			}
 		}
 
@@ -519,10 +513,8 @@ namespace UnityEngine
 				case bool b: w.Write((byte)2); w.Write(b); break;
 				case string s: w.Write((byte)3); w.Write(s); break;
 				case Vector3 v: w.Write((byte)4); w.Write(v.x); w.Write(v.y); w.Write(v.z); break;
-				case Quaternion q: w.Write((byte)5); w.Write(q.x); w.Write(q.y); w.Write(q.z); w.Write(q.w); break;
-				case NetworkPlayer p: w.Write((byte)6); w.Write(p.index); break;
-				case NetworkViewID v: w.Write((byte)7); w.Write(v.owner); w.Write(v.id); break;
-				case byte[] b: w.Write((byte)8); w.Write(b.Length); w.Write(b); break;
+				case NetworkViewID v: w.Write((byte)5); w.Write(v.owner); w.Write(v.id); break;
+				case byte[] b: w.Write((byte)6); w.Write(b.Length); w.Write(b); break;
 				default: throw new ArgumentException("Unsupported RPC argument " + a);
 			}
 		}
@@ -536,9 +528,7 @@ namespace UnityEngine
 				case 2: return r.ReadBoolean();
 				case 3: return r.ReadString();
 				case 4: return new Vector3(r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
-				case 5: return new Quaternion { x = r.ReadSingle(), y = r.ReadSingle(), z = r.ReadSingle(), w = r.ReadSingle() };
-				case 6: return new NetworkPlayer { index = r.ReadInt32() };
-				case 7: return new NetworkViewID { owner = r.ReadInt32(), id = r.ReadInt32() };
+				case 5: return new NetworkViewID { owner = r.ReadInt32(), id = r.ReadInt32() };
 				default: return r.ReadBytes(r.ReadInt32());
 			}
 		}
@@ -630,7 +620,7 @@ namespace UnityEngine
 		public static void RequestHostList(string gameTypeName)
 		{
 			hosts = Lines(null).Select(l => l.Split('\t')).Where(f => f[0] == gameTypeName && Alive(f[4]))
-				.Select(f => new HostData { gameType = f[0], gameName = f[1], ip = new[] { f[2] }, port = int.Parse(f[3]) }).ToArray();
+				.Select(f => new HostData { gameName = f[1], ip = new[] { f[2] }, port = int.Parse(f[3]) }).ToArray();
 			Network.Later("OnMasterServerEvent", MasterServerEvent.HostListReceived);
 		}
 

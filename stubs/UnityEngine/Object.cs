@@ -189,21 +189,12 @@ namespace UnityEngine
 		internal bool isPrefab;
 		public Transform transform { get; private set; }
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;
 			transform = new Transform();
 			Attach(transform);
 			Engine.objects.Add(this);
-		}
-
-		public GameObject gameObject
-		{
-			get { return this; }
 		}
 
 		public bool active

@@ -38,48 +38,33 @@ namespace UnityEngine
 
 	public enum TouchPhase
 	{
-		Began,
-		Moved,
 		Stationary,
 		Ended,
-		Canceled,
 	}
 
 	public enum KeyCode
 	{
-		None,
 		Escape,
-		Space,
-		Return,
 		UpArrow,
-		DownArrow,
 		RightArrow,
 		LeftArrow,
 		A,
 		D,
-		S,
 		W,
 	}
 
 	public enum DeviceOrientation
 	{
 		Unknown,
-		Portrait,
-		PortraitUpsideDown,
 		LandscapeLeft,
 		LandscapeRight,
-		FaceUp,
-		FaceDown,
 	}
 
 	public enum ScreenOrientation
 	{
-		Unknown,
 		Portrait,
-		PortraitUpsideDown,
 		LandscapeLeft,
 		LandscapeRight,
-		AutoRotation,
 	}
 
 	public static class Screen
@@ -130,9 +115,6 @@ namespace UnityEngine
 
 	public class UnityException : Exception
 	{
-		public UnityException(string message) : base(message)
-		{
-		}
 	}
 
 	public class AudioClip : Object
@@ -148,11 +130,8 @@ namespace UnityEngine
 
 	public enum WrapMode
 	{
-		Default,
 		Once,
 		Loop,
-		PingPong,
-		ClampForever,
 	}
 
 	public class AnimationState

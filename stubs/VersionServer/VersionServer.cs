@@ -25,9 +25,14 @@ public static class VersionServer
 			{
 				failing = args[i + 1];
 			}
-			else
+			else if (args[i] == "--silent")
 			{
 				silent = args[i + 1];
+			}
+			else
+			{
+				Console.Error.WriteLine("Unknown option " + args[i]);
+				Environment.Exit(2);
 			}
 		}
 		Console.WriteLine("Version server on port " + Start(int.Parse(args[0])));
