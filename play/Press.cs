@@ -55,14 +55,15 @@ public class Press
 			if (Time.time + Program.FRAME / 2 >= press.at)
 			{
 				pending.Remove(press);
-				Console.WriteLine("Press " + press.name + " at " + Time.time.ToString("0.0") + " s" + (press.name.Contains('.') ? "" : Rabbits()));
-				if (!press.name.Contains('.'))
+				string[] button = press.name.Split('.');
+				Console.WriteLine("Press " + press.name + " at " + Time.time.ToString("0.0") + " s" + (button.Length > 1 ? "" : Rabbits()));
+				if (button.Length == 1)
 				{
 					Input.keysHeld.Add(press.key);
 					Input.keysDown.Add(press.key);
 					held.Add(press);
 				}
-				else if (!Click(press.name.Split('.')[0], press.name.Split('.')[1]))
+				else if (!Click(button[0], button[1]))
 				{
 					Console.WriteLine("  no button " + press.name + " on the screen");
 				}
@@ -98,8 +99,8 @@ public class Press
 	private static string Rabbits()
 	{
 		string line = "";
-		ActualGame game = Connection.GetConnection() != null ? Connection.GetConnection().game : null;
-		foreach (Player p in game != null ? game.playerList : new List<Player>())
+		ActualGame game = Connection.GetConnection()?.game;
+		foreach (Player p in game ? game.playerList : new List<Player>())
 		{
 			if (p.local && p.rabbit)
 			{

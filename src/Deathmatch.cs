@@ -37,18 +37,12 @@ public class Deathmatch : GameRules
 
 	public override bool IsPlayOver()
 	{
-		if (base.IsPlayOver())
-		{
-			return true;
-		}
+		bool over = base.IsPlayOver();
 		foreach (Player p in game.playerList)
 		{
-			if (p.deathmatchPoints >= killLimit)
-			{
-				return true;
-			}
+			over = over || p.deathmatchPoints >= killLimit;
 		}
-		return false;
+		return over;
 	}
 
 	public override int GetScore(Player player)

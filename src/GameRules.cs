@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -208,28 +209,26 @@ public abstract class GameRules
 	/// </summary>
 	public virtual Player GetWinner()
 	{
-		Player winner = null;
-		int best = 0;
-		bool shared = false;
+		List<Player> ranking = GetRanking();
+		return ranking.Count > 0 && (ranking.Count == 1 || GetScore(ranking[0]) > GetScore(ranking[1])) ? ranking[0] : null;
+	}
+
+	/// <summary>
+	/// The players by score, highest first; equal scores keep the players' order.
+	/// </summary>
+	public List<Player> GetRanking()
+	{
+		List<Player> ranking = new List<Player>();
 		foreach (Player p in game.playerList)
 		{
-			int score = GetScore(p);
-			if (winner == null || score > best)
+			int place = 0;
+			while (place < ranking.Count && GetScore(ranking[place]) >= GetScore(p))
 			{
-				winner = p;
-				best = score;
-				shared = false;
+				place++;
 			}
-			else if (score == best)
-			{
-				shared = true;
-			}
+			ranking.Insert(place, p);
 		}
-		if (shared)
-		{
-			return null;
-		}
-		return winner;
+		return ranking;
 	}
 
 	/// <summary>

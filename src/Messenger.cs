@@ -262,10 +262,7 @@ public class Messenger : MonoBehaviour
 		{
 			if (carrot.carrotId == carrotID)
 			{
-				if (carrot)
-				{
-					carrot.ReceiveCarrotTakenFromServer(playerID);
-				}
+				carrot.ReceiveCarrotTakenFromServer(playerID);
 				break;
 			}
 		}

@@ -109,7 +109,6 @@ public class PlayerAI : Player
 			}
 			else
 			{
-				// The nearest one, the first of those as near
 				foreach (CellEntity t in targets)
 				{
 					if (target == null || (t.pos - rabbit.pos).magnitude < (target.pos - rabbit.pos).magnitude)

@@ -19,17 +19,7 @@ public class ScoreBoard : MonoBehaviour
 
 	public void RefreshScoreBoard()
 	{
-		// Each player goes after those with as high a score, so equal scores keep the players' order
-		List<Player> ranking = new List<Player>();
-		foreach (Player p in game.playerList)
-		{
-			int place = 0;
-			while (place < ranking.Count && game.rules.GetScore(ranking[place]) >= game.rules.GetScore(p))
-			{
-				place++;
-			}
-			ranking.Insert(place, p);
-		}
+		List<Player> ranking = game.rules.GetRanking();
 		lines = new List<string>();
 		for (int i = 0; i < ranking.Count; i++)
 		{

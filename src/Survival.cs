@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -37,22 +36,17 @@ public class Survival : GameRules
 	/// </summary>
 	public override void StartGame()
 	{
-		List<Player> lateBots = new List<Player>();
 		int bots = 0;
-		foreach (Player p in game.playerList)
+		foreach (Player p in game.playerList.ToArray())
 		{
 			if (p is PlayerAI)
 			{
 				bots++;
 				if (bots > FIRST_BOTS)
 				{
-					lateBots.Add(p);
+					game.RemoveNetworkPlayer(p.playerID);
 				}
 			}
-		}
-		foreach (Player p in lateBots)
-		{
-			game.RemoveNetworkPlayer(p.playerID);
 		}
 		game.playerAICount = FIRST_BOTS;
 		base.StartGame();
@@ -68,14 +62,12 @@ public class Survival : GameRules
 
 	public override bool IsPlayOver()
 	{
+		bool over = true;
 		foreach (Player p in game.playerList)
 		{
-			if (p.local && p.isInGame)
-			{
-				return false;
-			}
+			over = over && !(p.local && p.isInGame);
 		}
-		return true;
+		return over;
 	}
 
 	public override void OnPlayOver()

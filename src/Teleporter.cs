@@ -11,17 +11,12 @@ public class Teleporter : CellEntity
 
 	public new void Update()
 	{
-		List<CellEntity> left = new List<CellEntity>();
-		foreach (CellEntity e in inside)
+		foreach (CellEntity e in new List<CellEntity>(inside))
 		{
 			if (!e || !Collides(e))
 			{
-				left.Add(e);
+				inside.Remove(e);
 			}
-		}
-		foreach (CellEntity e in left)
-		{
-			inside.Remove(e);
 		}
 		base.Update();
 	}
@@ -30,14 +25,8 @@ public class Teleporter : CellEntity
 	{
 		if (collider is Rabbit && inside.Add(collider))
 		{
-			List<Teleporter> others = new List<Teleporter>();
-			foreach (Teleporter t in world.teleportList)
-			{
-				if (t != this)
-				{
-					others.Add(t);
-				}
-			}
+			List<Teleporter> others = new List<Teleporter>(world.teleportList);
+			others.Remove(this);
 			Teleporter exit = others[world.rng.Next(others.Count)];
 			exit.inside.Add(collider);
 			collider.pos = exit.pos;

@@ -67,19 +67,13 @@ namespace UnityEngine
 
 		public override bool Equals(object other) { return other is Vector3 v && v == this; }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
-		public override string ToString() { return "(" + x.ToString("0.0") + ", " + y.ToString("0.0") + ", " + z.ToString("0.0") + ")"; }
 	}
 
 	public struct Quaternion
 	{
-		public float x;
-		public float y;
-		public float z;
-		public float w;
-
 		public static Quaternion identity
 		{
-			get { return new Quaternion { w = 1 }; }
+			get { return new Quaternion(); }
 		}
 	}
 
