@@ -100,16 +100,6 @@ public class CarrotHuntTests
 		Assert.Null(game.rules.GetWinner());
 	}
 
-	/// <summary>
-	/// The UI color a local player gets in an offline or online game.
-	/// </summary>
-	private static Color LocalColor(Player player, bool online)
-	{
-		player.game.onlineGame = online;
-		player.Initialize(true, player.game, player.input, player.rabbitPrefab, player.colorIndex, 0, "");
-		return player.UIColor;
-	}
-
 	[Fact]
 	public void PlayersGetIDsInOrderDistinctColorsAndTheirSidesKeyboards()
 	{
@@ -119,15 +109,14 @@ public class CarrotHuntTests
 		Assert.Same(game.input_2P_keyboard_playerLeft, game.playerLeft.input);
 		Assert.Same(game.input_2P_keyboard_playerRight, game.playerRight.input);
 		Assert.All(game.playerList.Skip(2), p => Assert.Equal(3, ((PlayerAI)p).playerAILevel));
-		Assert.All(game.playerList.Skip(2), p => Assert.Equal(game.colorUI[p.colorIndex], p.UIColor));
-		Assert.Equal(game.colorUIPlayerLeft, LocalColor(game.playerLeft, false));
-		Assert.Equal(game.colorUIPlayerRight, LocalColor(game.playerRight, false));
-		Assert.Equal(game.colorUI[game.playerRight.colorIndex], LocalColor(game.playerRight, true));
+		Assert.All(game.playerList, p => Assert.Equal(game.colorUI[p.colorIndex], p.UIColor)); // Online
 
-		game = Play("CUSTOM_LOCAL_COUNT=3", "CUSTOM_CH_BOT_COUNT=1");
+		game = Play("CUSTOM_GAME_MODE=GAME_MODE_SURVIVAL", "CUSTOM_LOCAL_COUNT=2"); // Offline: the sides' colors
+		Assert.Equal((game.colorUIPlayerLeft, game.colorUIPlayerRight), (game.playerLeft.UIColor, game.playerRight.UIColor));
+		game = Play("CUSTOM_GAME_MODE=GAME_MODE_SURVIVAL", "CUSTOM_LOCAL_COUNT=3");
 		Assert.Equal(2, game.playerList.Count);
 		Assert.Same(game.input_1P_keyboard, game.playerMain.input);
-		Assert.Equal(game.colorUISinglePlayer, LocalColor(game.playerMain, false));
+		Assert.Equal(game.colorUISinglePlayer, game.playerMain.UIColor);
 	}
 
 	[Fact]
@@ -192,8 +181,6 @@ public class CarrotHuntTests
 		ActualGame game = Play("CUSTOM_LOCAL_COUNT=2", "CUSTOM_CH_BOT_COUNT=0");
 		RunUntil(game, Phase.Warmup);
 		Rabbit killer = game.playerRight.rabbit, victim = game.playerLeft.rabbit;
-		killer.pos = victim.pos + new Vector2(0.5f, 0);
-		ConnectionTests.Run(0.2f);
 		game.isServer = false;
 		killer.pos = victim.pos + new Vector2(0, 0.75f);
 		ConnectionTests.Run(0.2f);
@@ -229,5 +216,63 @@ public class CarrotHuntTests
 		ConnectionTests.Run(0.1f);
 		Assert.True(Connection.GetConnection().helpPage_CarrotHunt.active);
 		Assert.False(Connection.GetConnection().helpPage_Teleport.active);
+	}
+
+	[Fact]
+	public void TheSoundButtonsTurnMusicAndFXOffAndOnAndRestartPlaysAgainFromWarmup()
+	{
+		ActualGame game = Play("MUSIC=1", "FX_SOUND=1");
+		RunUntil(game, Phase.Playing);
+		game.pauseMenu.Pause();
+		game.pauseMenu.toggleMusicButton.Toggle();
+		game.pauseMenu.toggleFxButton.Toggle();
+		Assert.Equal((false, false, 0), (game.musicOn, game.FXSoundOn, PlayerPrefs.GetInt("MUSIC")));
+		game.audioStartGame.isPlaying = false;
+		game.pauseMenu.Restart();
+		Assert.Equal(Phase.Warmup, game.phase);
+		Assert.False(game.isInPause);
+		RunUntil(game, Phase.Playing);
+		ConnectionTests.Run(0.1f);
+		Assert.False(game.audioStartGame.isPlaying);
+
+		game.pauseMenu.toggleFxButton.Toggle();
+		Assert.True(game.FXSoundOn);
+		game.pauseMenu.Restart();
+		RunUntil(game, Phase.Playing);
+		ConnectionTests.Run(0.1f);
+		Assert.True(game.audioStartGame.isPlaying);
+	}
+
+	[Fact]
+	public void ALocalPlayersFirstCarrotAndMinuteOfPlayUnlockOnceAndAnAIsCaptureNothing()
+	{
+		ActualGame game = Play(RuntimePlatform.Android, "CUSTOM_CH_BOT_COUNT=1", "MAP=MAP_FALL");
+		List<string> hud = new List<string>();
+		SpriteText.textSet = t => hud.Add(t.Text);
+		List<Carrot> carrots = ((CarrotHunt)game.rules).carrotList;
+		Player bot = game.playerList.OfType<PlayerAI>().Single();
+		bot.enabled = false; // It stands still
+		RunUntil(game, Phase.Warmup);
+		Rabbit rabbit = game.playerMain.rabbit;
+		rabbit.pos = game.world.RandomSpot();
+		while (carrots.Any(c => (c.pos - rabbit.pos).magnitude < 2))
+		{
+			rabbit.pos = game.world.RandomSpot();
+		}
+		RunUntil(game, Phase.Playing);
+		bot.rabbit.pos = carrots[0].pos + new Vector2(0, 0.1f); // Standing on the carrot's ground
+		ConnectionTests.Run(0.04f);
+		Assert.Equal(1, bot.carrotsTaken);
+		Assert.Empty(OpenFeintPlugin.achievements);
+		for (int i = 0; i < 2; i++)
+		{
+			ConnectionTests.Run(Parameters.CARROT_RESPAWN_DELAY + 0.05f);
+			rabbit.pos = carrots[0].pos + new Vector2(0, 0.1f);
+			ConnectionTests.Run(0.04f);
+		}
+		Assert.True(game.playerMain.carrotsTaken >= 2);
+		ConnectionTests.Run(60);
+		Assert.Equal(new[] { Achievements.ACH_FIRST_CARROT, Achievements.ACH_ONE_MINUTE }, OpenFeintPlugin.achievements);
+		Assert.Equal(new[] { "Achievement unlocked: First carrot", "Achievement unlocked: One minute of play" }, hud.Where(t => t.StartsWith("Achievement")));
 	}
 }

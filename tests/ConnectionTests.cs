@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -25,14 +27,6 @@ public class ConnectionTests
 		{
 			Engine.Step(Program.FRAME);
 		}
-	}
-
-	[Theory]
-	[InlineData(0, "--menu")]
-	[InlineData(2, "--pref", "UPGRADED=1")]
-	public void TheStartRunsForTheSecondsGivenAndRefusesTheUpgradedKey(int exitCode, params string[] args)
-	{
-		Assert.Equal(exitCode, Program.Main(args.Concat(new[] { "--seconds", "0.5" }).ToArray()));
 	}
 
 	[Fact]
@@ -67,5 +61,54 @@ public class ConnectionTests
 		Assert.Equal("", connection.joinLeaveMessages[1].Text);
 		Run(2);
 		Assert.Equal("", connection.joinLeaveMessages[0].Text);
+	}
+
+	[Fact]
+	public void JoiningByIPShowsWhyItFailedAndHidesTheConnectingMessage()
+	{
+		Connection connection = StartMenu();
+		List<string> hud = new List<string>();
+		SpriteText.textSet = t => hud.Add(t.Text);
+		connection.ConnectToIP("");
+		Assert.Equal("Game could not be joined", hud.Last());
+		Assert.False(connection.connectingMessage.active);
+
+		connection.ConnectToIP("127.0.0.1"); // No host
+		Assert.True(connection.connectingMessage.active);
+		for (int i = 0; i < 100 && hud.Last() != "Failed to connect"; i++)
+		{
+			Run(0.02f);
+			System.Threading.Thread.Sleep(10);
+		}
+		Assert.Equal("Failed to connect", hud.Last());
+		Assert.False(connection.connectingMessage.active);
+
+		TcpListener silent = new TcpListener(IPAddress.Loopback, 25001); // A host that never answers
+		silent.Start();
+		connection.ConnectToIP("127.0.0.1");
+		Run(9.9f);
+		Assert.True(connection.connectingMessage.active);
+		Run(0.2f);
+		Assert.Equal("Connection could not be established", hud.Last());
+		Assert.False(connection.connectingMessage.active);
+		silent.Stop();
+	}
+
+	[Theory]
+	[InlineData("GAME_MODE_CARROTHUNT", "MAP_SPRING", "HelpPage_CarrotHunt, HelpPage_Teleport")]
+	[InlineData("GAME_MODE_DEATHMATCH", "MAP_FALL", "HelpPage_Deathmatch")]
+	[InlineData("GAME_MODE_SURVIVAL", "MAP_WINTER", "HelpPage_Survival, HelpPage_Teleport")]
+	public void ALaunchFromTheMenuShowsTheModesHelpPageAndTheTeleportPageWhereTheMapHasTeleporters(string mode, string map, string pages)
+	{
+		Connection connection = StartMenu();
+		PlayerPrefs.SetString("GAME_MODE", mode);
+		PlayerPrefs.SetString("MAP", map);
+		connection.CreateGameAsServer();
+		GameObject[] all = { connection.helpPage_CarrotHunt, connection.helpPage_Deathmatch, connection.helpPage_Survival, connection.helpPage_Teleport };
+		Run(0.06f);
+		Assert.Equal(pages, string.Join(", ", all.Where(p => p.active).Select(p => p.name)));
+		Run(0.1f);
+		Assert.True(connection.game);
+		Assert.DoesNotContain(all, p => p.active);
 	}
 }

@@ -13,6 +13,22 @@ public class JoinTests
 {
 	private readonly List<string> hud = new List<string>();
 	private readonly List<string> hostLines = new List<string>();
+	private readonly List<string> guestLines = new List<string>();
+
+	/// <summary>
+	/// A process of play/ with the options given.
+	/// </summary>
+	private static Process Start(params string[] args)
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+		foreach (string a in args.Prepend(Path.Combine(AppContext.BaseDirectory, "Play.dll")))
+		{
+			start.ArgumentList.Add(a);
+		}
+		Process process = Process.Start(start);
+		process.BeginErrorReadLine();
+		return process;
+	}
 
 	/// <summary>
 	/// A host process of play/ (a custom Carrot Hunt for one guest), once its level is up.
@@ -20,13 +36,7 @@ public class JoinTests
 	internal Process Host(params string[] args)
 	{
 		Engine.Reset(); // Closes a server that an earlier test left open here
-		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-		foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Play.dll"), "--pref", "GAME_MODE=GAME_MODE_CUSTOM", "--pref", "CUSTOM_GAME_MODE=GAME_MODE_CARROTHUNT", "--pref", "CUSTOM_LOCAL_COUNT=1", "--pref", "CUSTOM_GUEST_COUNT=1", "--pref", "CUSTOM_CH_TIME_LIMIT=1" }.Concat(args))
-		{
-			start.ArgumentList.Add(a);
-		}
-		Process host = Process.Start(start);
-		host.BeginErrorReadLine();
+		Process host = Start(new[] { "--pref", "GAME_MODE=GAME_MODE_CUSTOM", "--pref", "CUSTOM_GAME_MODE=GAME_MODE_CARROTHUNT", "--pref", "CUSTOM_LOCAL_COUNT=1", "--pref", "CUSTOM_GUEST_COUNT=1", "--pref", "CUSTOM_CH_TIME_LIMIT=1" }.Concat(args).ToArray());
 		while (hostLines.LastOrDefault() != "Phase: Waiting")
 		{
 			hostLines.Add(host.StandardOutput.ReadLine() ?? throw new Exception("The host ended"));
@@ -42,9 +52,27 @@ public class JoinTests
 		return connection;
 	}
 
-	internal static void RunRealTime(float seconds, Action each = null)
+	/// <summary>
+	/// This process's game (a Carrot Hunt with two bots), with a guest process of play/ joined (with
+	/// the options given), whose lines go to guestLines.
+	/// </summary>
+	private ActualGame HostAGuest(out Process guest, params string[] options)
 	{
-		for (float t = 0; t < seconds; t += Program.FRAME)
+		ActualGame game = CarrotHuntTests.Play();
+		guest = Start(options.Prepend("127.0.0.1").Prepend("--join").ToArray());
+		guest.OutputDataReceived += (sender, line) => { lock (guestLines) guestLines.Add(line.Data ?? ""); };
+		guest.BeginOutputReadLine();
+		RunRealTime(10, null, () => game.playerList.Count == 4);
+		Assert.Equal(4, game.playerList.Count);
+		return game;
+	}
+
+	/// <summary>
+	/// Frames in real time for the seconds given, or until until() holds.
+	/// </summary>
+	internal static void RunRealTime(float seconds, Action each = null, Func<bool> until = null)
+	{
+		for (float t = 0; t < seconds && !(until != null && until()); t += Program.FRAME)
 		{
 			Engine.Step(Program.FRAME);
 			each?.Invoke();
@@ -55,7 +83,7 @@ public class JoinTests
 	[Fact]
 	public void AJoinedClientPlaysTheHostsGameAndGoesBackToTheMenuWhenTheHostQuits()
 	{
-		Process host = Host("--pref", "CUSTOM_CH_BOT_COUNT=2", "--seconds", "11");
+		Process host = Host("--pref", "CUSTOM_CH_BOT_COUNT=2", "--pref", "CUSTOM_CH_BOT_LEVEL=3", "--seconds", "11");
 		Connection connection = Join();
 		HashSet<ActualGame.GamePhase> phases = new HashSet<ActualGame.GamePhase>();
 		int carrots = 0;
@@ -69,6 +97,7 @@ public class JoinTests
 		Assert.Equal(new[] { ActualGame.GamePhase.Warmup, ActualGame.GamePhase.Playing }, phases.Where(p => p != ActualGame.GamePhase.Waiting));
 		Assert.NotEqual(before, game.playerList.Select(p => p.GetPos().x).ToArray()); // Moved by the host's stream
 		Assert.Equal(Players(hostLines), game.playerList.OrderBy(p => p.playerID).Select(p => p.playerID + " " + p.colorIndex));
+		Assert.True(carrots > 0);
 		Assert.Equal(hostLines.Count(l => l.StartsWith("Carrot taken")), carrots);
 		Assert.Null(connection.game);
 		Assert.Equal("StartMenu", connection.loadedLevelName);
@@ -113,9 +142,9 @@ public class JoinTests
 	}
 
 	[Fact]
-	public void APendingClientLeavingAndAnUnknownNetworkPlayerLeaveThePlayersAsTheyAre()
+	public void APendingClientOrAnUnknownNetworkPlayerLeavingRemovesNoPlayerAndALeavingGuestRemovesItsOwn()
 	{
-		ActualGame game = CarrotHuntTests.Play("CUSTOM_GUEST_COUNT=1");
+		ActualGame game = HostAGuest(out Process guest, "--seconds", "4");
 		Messenger messenger = Messenger.GetMessenger();
 		TcpClient client = new TcpClient("127.0.0.1", 25001);
 		RunRealTime(0.2f);
@@ -124,7 +153,38 @@ public class JoinTests
 		RunRealTime(0.2f);
 		Assert.Empty(messenger.pendingClients);
 		Connection.GetConnection().OnPlayerDisconnected(pending);
-		Assert.Equal(3, game.playerList.Count);
+		Assert.Equal(4, game.playerList.Count);
+		while (!guest.HasExited)
+		{
+			RunRealTime(0.1f);
+		}
+		RunRealTime(0.5f);
+		Assert.Equal(new[] { 1, 2, 3 }, game.playerList.Select(p => p.playerID));
+	}
+
+	[Fact]
+	public void ARestartFromThePauseMenuStartsAgainFromWarmupAndTheGuestIsTold()
+	{
+		ActualGame game = HostAGuest(out Process guest, "--seconds", "10", "--press", "3:Escape");
+		RunRealTime(6, null, () => GuestSaid("Pause menu: buttons shown"));
+		game.pauseMenu.Restart();
+		Assert.Equal(ActualGame.GamePhase.Warmup, game.phase);
+		RunRealTime(2, null, () => GuestSaid("Pause menu: buttons hidden")); // Its game restarted, its pause menu closed
+		Assert.True(GuestSaid("Pause menu: buttons hidden"));
+		guest.Kill();
+	}
+
+	[Fact]
+	public void AHostGoingAwayDuringTheGameLeavesTheGuestAtTheMenuWithConnectionLost()
+	{
+		Process host = Host("--seconds", "30");
+		Connection connection = Join();
+		RunRealTime(5, null, () => connection.game && connection.game.IsInitialized());
+		host.Kill();
+		RunRealTime(2);
+		Assert.Contains("Connection lost", hud);
+		Assert.Null(connection.game);
+		Assert.Equal("StartMenu", connection.loadedLevelName);
 	}
 
 	[Fact]
@@ -166,6 +226,14 @@ public class JoinTests
 		Assert.Equal(new Vector2(0, 65535 / 65536f * (game.world.cellY + 4)), rabbit.pos);
 		Assert.Equal(new Vector2(255 / 256f * 31 - 16, -16), rabbit.speed);
 		Assert.Equal(Time.time, client.lastValidPacketTime);
+	}
+
+	private bool GuestSaid(string start)
+	{
+		lock (guestLines)
+		{
+			return guestLines.Exists(l => l.StartsWith(start));
+		}
 	}
 
 	private static IEnumerable<string> Players(IEnumerable<string> lines)

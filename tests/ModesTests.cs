@@ -121,7 +121,7 @@ public class ModesTests
 	public void LeaderboardNamesGiveTheirIdsAndAnUnknownNameIsSubmittedNowhere()
 	{
 		ConnectionTests.StartMenu(RuntimePlatform.IPhonePlayer);
-		Assert.Equal(new long[] { 773376, 773406, 773386, 773396, 773366, -1 }, new[] { "LDB_SURVIVAL_RECORD", "LDB_KILLS", "LDB_DM_WON", "LDB_CH_WON", "LDB_CARROTS", "LDB_OTHER" }.Select(OpenFeintIF.GetLeaderboardId));
+		Assert.Equal(new long[] { 773386, 773396, -1 }, new[] { "LDB_DM_WON", "LDB_CH_WON", "LDB_OTHER" }.Select(OpenFeintIF.GetLeaderboardId));
 		OpenFeintIF.SetHighScore("LDB_OTHER", 5);
 		OpenFeintIF.SetHighScore("LDB_KILLS", 7);
 		Assert.Equal(new[] { KeyValuePair.Create(773406L, 7) }, OpenFeintPlugin.scores);

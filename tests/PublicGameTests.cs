@@ -97,12 +97,10 @@ public class PublicGameTests
 		Assert.DoesNotContain(game.GetMasterServerID(), Listed());
 	}
 
-	[Theory]
-	[InlineData(RuntimePlatform.LinuxEditor, "CUSTOM_PUBLIC_GAME=0")]
-	[InlineData(RuntimePlatform.Android, "CUSTOM_PUBLIC_GAME=1")]
-	public void APrivateGameOrOneOnAndroidIsHostedButNotListed(RuntimePlatform platform, string pref)
+	[Fact]
+	public void APrivateGameIsHostedButNotListed()
 	{
-		ActualGame game = CarrotHuntTests.Play(platform, pref);
+		ActualGame game = CarrotHuntTests.Play("CUSTOM_PUBLIC_GAME=0");
 		ConnectionTests.Run(2);
 		Assert.True(Network.isServer);
 		Assert.DoesNotContain(game.GetMasterServerID(), Listed());

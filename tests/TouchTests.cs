@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -45,7 +46,7 @@ public class TouchTests
 		ActualGame game = CarrotHuntTests.Play(platform, pref);
 		Console.SetError(stderr);
 		Assert.Same(typeof(ActualGame).GetField(input).GetValue(game), game.playerMain.input);
-		Assert.Contains(logged, log.ToString());
+		Assert.Equal(logged, Regex.Match(log.ToString(), "Unknown Control type:\\S+").Value);
 		Assert.Equal(input != "input_1P_keyboard", game.input_1P_arrowsLeft.gameObject.active);
 	}
 
@@ -62,5 +63,38 @@ public class TouchTests
 		Assert.Equal((1f, false, 0f, false), (left.GetLateralControl(), left.GetJump(), right.GetLateralControl(), right.GetJump()));
 		Hold(0.9f, 0.2f);
 		Assert.Equal((0f, false, 0f, true), (left.GetLateralControl(), left.GetJump(), right.GetLateralControl(), right.GetJump()));
+	}
+
+	/// <summary>
+	/// The camera of a Fall game on the platform and screen, after it has eased onto the local
+	/// rabbit standing at pos.
+	/// </summary>
+	private static Vector3 Camera(RuntimePlatform platform, int width, int height, Vector2 pos)
+	{
+		Connection connection = ConnectionTests.StartMenu(platform);
+		(Screen.width, Screen.height) = (width, height);
+		PlayerPrefs.SetString("GAME_MODE", "GAME_MODE_CUSTOM");
+		PlayerPrefs.SetString("CUSTOM_GAME_MODE", "GAME_MODE_CARROTHUNT");
+		PlayerPrefs.SetInt("CUSTOM_CH_BOT_COUNT", 0);
+		PlayerPrefs.SetString("MAP", "MAP_FALL");
+		connection.CreateGameAsServer();
+		ConnectionTests.Run(0.2f);
+		CarrotHuntTests.RunUntil(connection.game, ActualGame.GamePhase.Warmup);
+		connection.game.playerMain.rabbit.pos = pos;
+		ConnectionTests.Run(25);
+		return connection.game.playerCamera.transform.position;
+	}
+
+	private static void Near(Vector3 expected, Vector3 actual)
+	{
+		Assert.Equal(new[] { expected.x, expected.y, expected.z }, new[] { actual.x, actual.y, actual.z }, (a, b) => Math.Abs(a - b) < 0.05f);
+	}
+
+	[Fact]
+	public void TheCameraZoomsAsThePlatformsScreenAllowsAndFollowsTheLocalRabbitWithinTheMapsBorders()
+	{
+		Near(new Vector3(12.5f, 7.4f, -2), Camera(RuntimePlatform.Android, 480, 320, new Vector2(12.5f, 7.4f)));
+		// Elsewhere 480x320 keeps the default zoom, which shows the map's corner up to its borders.
+		Near(new Vector3(-8 + 16 * 0.5f * 1.5f, -5 + 16 * 0.5f, -16), Camera(RuntimePlatform.LinuxEditor, 480, 320, new Vector2(3.5f, 2.4f)));
 	}
 }

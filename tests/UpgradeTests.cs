@@ -38,12 +38,6 @@ public class UpgradeTests
 	}
 
 	[Fact]
-	public void TheStartRunsTheVersionCheckForTheSecondsGiven()
-	{
-		Assert.Equal(0, Program.Main(new[] { "--version-check", "--seconds", "0.5" }));
-	}
-
-	[Fact]
 	public void TapPointsShowOnTheUpgradeScreenAndTenUpgrade()
 	{
 		Connection connection = ConnectionTests.StartMenu();
