@@ -77,10 +77,14 @@ public class Press
 	private static bool Click(string objectName, string method)
 	{
 		GameObject button = GameObject.Find(objectName);
+		if (button == null)
+		{
+			return false;
+		}
 		foreach (Type type in typeof(ActualGame).Assembly.GetTypes())
 		{
 			MethodInfo call = type.GetMethod(method, Type.EmptyTypes);
-			if (button != null && call != null && type.IsSubclassOf(typeof(Component)))
+			if (call != null && type.IsSubclassOf(typeof(Component)))
 			{
 				object component = typeof(GameObject).GetMethod("GetComponent").MakeGenericMethod(type).Invoke(button, null);
 				if (component != null)

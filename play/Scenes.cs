@@ -26,7 +26,7 @@ public static partial class Scenes
 	/// <summary>
 	/// The start menu: the "Connection" object, kept between levels with its messages, help pages
 	/// and services (their buttons' scripts: MyTapjoy, MyInAppPurchase, OpenFeintIF), and the
-/// "StartMenu" object.
+	/// "StartMenu" object.
 	/// </summary>
 	public static void StartMenu()
 	{

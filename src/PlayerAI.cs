@@ -87,10 +87,7 @@ public class PlayerAI : Player
 			List<CellEntity> targets = new List<CellEntity>();
 			if (game.rules is CarrotHunt)
 			{
-				foreach (Carrot carrot in ((CarrotHunt)game.rules).carrotList)
-				{
-					targets.Add(carrot);
-				}
+				targets.AddRange(((CarrotHunt)game.rules).carrotList);
 			}
 			else
 			{

@@ -75,11 +75,7 @@ public class ConnectionTests
 
 		connection.ConnectToIP("127.0.0.1"); // No host
 		Assert.True(connection.connectingMessage.active);
-		for (int i = 0; i < 100 && hud.Last() != "Failed to connect"; i++)
-		{
-			Run(0.02f);
-			System.Threading.Thread.Sleep(10);
-		}
+		JoinTests.RunRealTime(2, null, () => hud.Last() == "Failed to connect");
 		Assert.Equal("Failed to connect", hud.Last());
 		Assert.False(connection.connectingMessage.active);
 
