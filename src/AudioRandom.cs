@@ -21,7 +21,7 @@ public class AudioRandom : MonoBehaviour
 			return;
 		}
 		
-		if(audioSources[choiceIndex] != null && game.FXSoundOn){
+		if(audioSources[choiceIndex] != null && (!game || game.FXSoundOn)){
 			audioSources[choiceIndex].Play();
 		}
 	}

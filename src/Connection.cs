@@ -186,7 +186,9 @@ public class Connection : MonoBehaviour
 				} catch (UnityException e) {
 					FlurryAgent.LogError("Could not initialize server : " + e);
 					DisplayHudMessage("Server could not be initialized", Color.red);
+					onlineGame = false;
 					QuitGame();
+					return;
 				}
 			}
 			game.isServer = isServer;

@@ -126,6 +126,11 @@ public class MultiStreamer
             else
             {
                 FlurryAgent.LogError("Player " + id + " is null");
+                // The client reads a pair for every slot, so an empty slot still sends one.
+                int emptyPosition = 0;
+                short emptySpeed = 0;
+                stream.Serialize(ref emptyPosition);
+                stream.Serialize(ref emptySpeed);
             }
             id++;
         }

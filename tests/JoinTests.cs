@@ -205,7 +205,7 @@ public class JoinTests
 	}
 
 	[Fact]
-	public void TheRabbitsStreamClampsPositionAndSpeedAtTheirBoundsAndIgnoresAStalePacket()
+	public void TheRabbitsStreamClampsPositionAndSpeedAtTheirBoundsIgnoresAStalePacketAndKeepsANullPlayersSlot()
 	{
 		ActualGame game = CarrotHuntTests.Play("CUSTOM_CH_BOT_COUNT=0");
 		ConnectionTests.Run(1.5f);
@@ -226,6 +226,13 @@ public class JoinTests
 		Assert.Equal(new Vector2(0, 65535 / 65536f * (game.world.cellY + 4)), rabbit.pos);
 		Assert.Equal(new Vector2(255 / 256f * 31 - 16, -16), rabbit.speed);
 		Assert.Equal(Time.time, client.lastValidPacketTime);
+		host.Initialize(new Player[] { null, game.playerMain }, true);
+		client.Initialize(new Player[] { null, game.playerMain }, false);
+		sent = new BitStream();
+		host.SerializeRabbits(sent);
+		rabbit.pos = new Vector2(5, 5);
+		client.UnserializeRabbits(new BitStream(sent.ToArray()), new NetworkMessageInfo { timestamp = Network.time });
+		Assert.Equal(new Vector2(0, 65535 / 65536f * (game.world.cellY + 4)), rabbit.pos);
 	}
 
 	private bool GuestSaid(string start)
