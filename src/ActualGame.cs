@@ -9,7 +9,7 @@ public class ActualGame : GameIF
 	// Multiplayer
 	public bool isServer;
 	public bool onlineGame = true;
-	public int maxPlayers = 6;
+	public int maxPlayers = Parameters.MAX_PLAYER_COUNT;
 
 	// World
 	private bool initialized = false;

@@ -176,7 +176,7 @@ public class Connection : MonoBehaviour
 					
 					// The guest count saved in preferences is the connection limit, and the port
 					// is fixed at 25001, the same port ConnectToIP uses.
-					NetworkConnectionError err = Network.InitializeServer(PlayerPrefs.GetInt ("CUSTOM_GUEST_COUNT"), 25001, !useNat);
+					NetworkConnectionError err = Network.InitializeServer(PlayerPrefs.GetInt ("CUSTOM_GUEST_COUNT"), Parameters.SERVER_PORT, !useNat);
 					// Failing to open the server does not stop the game; it goes on as an offline
 					// game.
 					if (err!= NetworkConnectionError.NoError) {
@@ -280,7 +280,7 @@ public class Connection : MonoBehaviour
 		isServer = false;
 		onlineGame = true;
 		FlurryAgent.LogEvent("Trying to connect to IP");
-		NetworkConnectionError err = Network.Connect(serverIP, 25001);
+		NetworkConnectionError err = Network.Connect(serverIP, Parameters.SERVER_PORT);
 		if (err != NetworkConnectionError.NoError) { 
 			DisplayHudMessage("Game could not be joined", Parameters.ERROR_MESSAGE_COLOR);	
 			Dictionary<string, string> eventData = new Dictionary<string, string>();
@@ -298,7 +298,7 @@ public class Connection : MonoBehaviour
 	public void FadeOffToQuitGame() {
 		// Update counts this down, in seconds, only while a game is loaded, and calls QuitGame
 		// when it reaches zero.
-		timeBeforeCancelGame = 0.5f; // Fading value. Fade to the main menu after this time.
+		timeBeforeCancelGame = Parameters.BACK_TO_MENU_DELAY; // Fading value. Fade to the main menu after this time.
 	}
 
 	/// <summary>
@@ -626,7 +626,7 @@ public class Connection : MonoBehaviour
 		if (!isServer && game != null && game is ActualGame) {
 			// Starts the same half-second fade as FadeOffToQuitGame. A clean leave still fades out
 			// but shows no message.
-			timeBeforeCancelGame = 0.5f;
+			timeBeforeCancelGame = Parameters.BACK_TO_MENU_DELAY;
 			if (!gameCleanlyLeft) {
 				DisplayHudMessage("Connection lost", Parameters.ERROR_MESSAGE_COLOR);
 				FlurryAgent.LogEvent("Connection lost");
@@ -720,7 +720,7 @@ public class Connection : MonoBehaviour
 		for (int i = 0; i < joinLeaveMessages.Count; i++) {
 			// A start time of 0 marks an empty slot. A message is cleared 5 s after it was shown,
 			// and when messages are shifted the start times move with them.
-			if (joinLeaveMessageStartTime[i] != 0 && joinLeaveMessageStartTime[i] + 5 < Time.time) {
+			if (joinLeaveMessageStartTime[i] != 0 && joinLeaveMessageStartTime[i] + Parameters.LOG_MESSAGE_DURATION < Time.time) {
 				joinLeaveMessages[i].Text = string.Empty;
 				joinLeaveMessageStartTime[i] = 0;
 			}

@@ -145,7 +145,7 @@ public class MultiStreamer
         }
 
         bool isPacketTooOld = false;
-        if(Network.time - info.timestamp > 0.1f)
+        if(Network.time - info.timestamp > Parameters.TOO_OLD_PACKAGE)
         {
             isPacketTooOld = true;
         }
