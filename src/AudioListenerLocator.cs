@@ -25,7 +25,7 @@ public class AudioListenerLocator : MonoBehaviour
 	
 	public Vector3 GetLocalRabbitCenter()
 	{
-		Vector2 v = new Vector3(0,0);
+		Vector2 v = new Vector2(0,0);
 		int count = 0;
 		// Compute average of local rabbits
 		foreach(Player p in game.playerList){

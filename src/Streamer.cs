@@ -138,7 +138,7 @@ public class Streamer
         stream.Serialize(ref inputs);
 
         bool jump = (inputs & (1 << 0)) == (1 << 0);
-        float lateralControl = (float)(inputs >> 2) / 100f * ((inputs & (1 << 1)) == (1 << 1) ? 1 : -1);
+        float lateralControl = (inputs >> 2) / 100f * ((inputs & (1 << 1)) == (1 << 1) ? 1 : -1);
 
         (input as InputNetwork).ReceiveDataFromClient(jump, lateralControl, (float)info.timestamp);
     }
