@@ -79,7 +79,7 @@ public class ConnectionTests
 		Assert.Equal("Failed to connect", hud.Last());
 		Assert.False(connection.connectingMessage.active);
 
-		TcpListener silent = new TcpListener(IPAddress.Loopback, 25001); // A host that never answers
+		TcpListener silent = new TcpListener(IPAddress.Loopback, Parameters.SERVER_PORT); // A host that never answers
 		silent.Start();
 		connection.ConnectToIP("127.0.0.1");
 		Run(9.9f);

@@ -108,7 +108,7 @@ public class JoinTests
 	public void AFullGameIsRefusedBothByTheHostsConnectionLimitAndByItsMessenger()
 	{
 		Process host = Host("--pref", "CUSTOM_CH_BOT_COUNT=5", "--seconds", "6");
-		TcpClient other = new TcpClient("127.0.0.1", 25001); // Takes the one guest connection (refused by the full game, it stays)
+		TcpClient other = new TcpClient("127.0.0.1", Parameters.SERVER_PORT); // Takes the one guest connection (refused by the full game, it stays)
 		Thread.Sleep(300);
 		Connection connection = Join();
 		RunRealTime(0.5f);
@@ -133,7 +133,7 @@ public class JoinTests
 		TcpClient[] clients = new TcpClient[Parameters.DEFAULT_GUEST_COUNT + 1];
 		for (int i = 0; i < clients.Length; i++)
 		{
-			clients[i] = new TcpClient("127.0.0.1", 25001);
+			clients[i] = new TcpClient("127.0.0.1", Parameters.SERVER_PORT);
 		}
 		RunRealTime(0.3f);
 		Assert.Equal(Parameters.DEFAULT_GUEST_COUNT, Messenger.GetMessenger().pendingClients.Count); // The last one refused
@@ -146,7 +146,7 @@ public class JoinTests
 	{
 		ActualGame game = HostAGuest(out Process guest, "--seconds", "4");
 		Messenger messenger = Messenger.GetMessenger();
-		TcpClient client = new TcpClient("127.0.0.1", 25001);
+		TcpClient client = new TcpClient("127.0.0.1", Parameters.SERVER_PORT);
 		RunRealTime(0.2f);
 		NetworkPlayer pending = messenger.pendingClients.Single();
 		client.Close();
